@@ -1,0 +1,203 @@
+using UnityEngine;
+using System.Collections.Generic;
+[ExecuteInEditMode]
+public class DestructibleWall : MonoBehaviour, IDamageable<int>
+{
+  public Renderer pr_WallTile;
+    public int width;
+    public int height;
+
+    public float TileScale = 0.2f;
+
+    bool[,] grid;
+
+    List<DestructibleWallSegment> Segments = new List<DestructibleWallSegment>();
+
+    //*Spawn Objects for editor Preview
+    private void OnEnable()
+    {
+        GenerateWall();
+    }
+
+    /// <summary>
+    /// A cell counts as blocked if it is outside the grid, already destroyed, or inside a segment
+    /// that has already been placed.
+    /// </summary>
+    bool Blocked(int x, int y)
+    {
+        if (x >= width || y >= height)
+        {
+            return true;
+        }
+        if (!grid[x, y])
+        {
+            return true;
+        }
+        // Did we have a previous Wall here?
+        foreach (var seg in Segments)
+        {
+            // The comparisons are strict and use the whole wall width and height, not the
+            // segment's own size.
+            if (x > seg.PivotX && x < seg.PivotX + width && y > seg.PivotY && y < seg.PivotY + height)
+            {
+                return true;
+            }
+        }
+
+
+        return false;
+    }
+
+    void Clear()
+    {
+        foreach (DestructibleWallSegment _seg in Segments)
+        {
+            if (_seg != null)
+            {
+                DestroyImmediate(_seg.gameObject);
+            }
+        }
+
+        for (int i = 0; i < transform.childCount; i++)
+        {
+            DestroyImmediate(transform.GetChild(i).gameObject);
+        }
+        Segments.Clear();
+    }
+
+    void GenerateWall()
+    {
+        // Every hit rebuilds the wall from nothing, so segments are never kept between hits.
+        Clear();
+        print("Generate Wall");
+        // The grid is made again here with every cell intact, so a cell cleared in TakeDamage is
+        // filled again before the layout runs.
+        grid = new bool[width, height];
+
+        for (int x=0;x<width; x++)
+        {
+            for (int y=0;y<height;y++)
+            {
+                grid[x, y] = true;
+            }
+        }
+
+        int pivotX = 0;
+        int pivotY = 0;
+        int newWidth = width;
+        int newHeigth = height;
+
+        int maxWidth = 0;
+
+        bool firstEntry = true;
+
+        // The loops run one past width and height so that the edge cells count as blocked and
+        // close off the last run.
+        for (int y = 0; y<height+1; y++)
+        {
+            for (int x = 0; x< newWidth+1; x++)
+            {
+                print("Try x=" + x + " y=" + y);
+               if ( Blocked(x, y))
+                {
+                    print("Blocked at  x=" + x + " y=" + y);
+                    // Steps back to the last free cell. Because the loop then increments, the same
+                    // x is tried again on the next pass.
+                    x = x - 1;
+                    if (x > maxWidth)
+                    {
+                        maxWidth = x;
+                    }
+                    if (firstEntry)
+                    {
+                        // The first block in a row fixes the run width. A later block closes the
+                        // rectangle at the row above.
+                        newWidth = x;
+                        firstEntry = false;
+                    }
+                    else
+                    {
+                        newHeigth = y - 1;
+                        AddSegment(pivotX,pivotY,newWidth+1, newHeigth + 1);
+
+                        pivotY += newHeigth;
+                        if (pivotY > height)
+                        {
+                            pivotY = 0;
+                            pivotX = maxWidth; 
+                        }
+               
+
+                        firstEntry = true;
+                    }
+                    
+
+
+                }
+
+            }
+        }
+
+    }
+
+    /// <summary>
+    /// A height of 0 means a square segment of size _width.
+    /// </summary>
+    void AddSegment(int _pivotX, int _pivotY, int _width, int _height=0)
+    {
+        print(" AddSegment: x" + _pivotX + " y" + _pivotY + " width" + _width + " heigth" + _height + " Amount: " + (Segments.Count + 1));
+
+        try
+        {
+            if (_height == 0)
+            {
+                _height = _width;
+            }
+
+            Renderer _segm = Instantiate(pr_WallTile, transform);
+            // Grid cells are turned into local units through TileScale. Example: pivot (3,2) with
+            // scale 0.2 is placed at (0.6,0.4).
+            _segm.transform.localPosition = new Vector2(_pivotX, _pivotY)*TileScale;
+            _segm.transform.localScale = new Vector3(_width, _height, 1)*TileScale;
+            DestructibleWallSegment _w= _segm.gameObject.AddComponent<DestructibleWallSegment>();
+
+            _w.Init(_pivotX, _pivotY,_width, _height, _segm, this);
+            Segments.Add(_w);
+         }
+        catch (System.Exception ex)
+        {
+            print(ex);
+        }
+    }
+
+    public void TakeDamage(int _damage, int _force = 0)
+    {
+        
+    }
+
+    public void TakeDamage(ProjectileHit _hit)
+    {
+        // Determine position od Hit.
+      int hitX= (int) (transform.InverseTransformPoint(_hit.vPoint).x / TileScale);
+       int hitY = (int)(transform.InverseTransformPoint(_hit.vPoint).y / TileScale);
+
+
+        print("hitX " + hitX + " hitY " + hitY + " grid Width " + grid.Length);
+
+
+        if (hitX<0 || hitX>=width||hitY<0|| hitY>=height) { return; }
+
+        grid[hitX, hitY] = false;
+        GenerateWall();
+    }
+
+    public Character GetParentCharacter()
+    {
+        return null;
+    }
+
+    public Transform GetTransform()
+    {
+        return transform;
+    }
+}

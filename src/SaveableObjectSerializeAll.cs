@@ -1,0 +1,26 @@
+using UnityEngine;
+
+/// <summary>
+/// Saves every serializable field of the component as JSON on top of transform and rigidbody, and
+/// writes them back over the loaded instance.
+/// </summary>
+public class SaveableObjectSerializeAll : SaveableObject
+{
+    #region Functions
+    public override string Serialize()
+    {
+        SaveObjData data = SerializeTransformAndRigidbody(PrefabIdx);
+        data.CustomData = JsonUtility.ToJson(this);
+        return JsonUtility.ToJson(data,false);
+    }
+
+    public override void Deserialize(SaveObjData saveData)
+    {
+        base.Deserialize(saveData);
+        // Overwrites the fields after the base restore, so values in CustomData replace any the
+        // base set.
+        JsonUtility.FromJsonOverwrite(saveData.CustomData,this);
+    }
+    #endregion
+
+}
