@@ -156,7 +156,8 @@ public class Character : SaveableObject, IDamageable<int>
     public enum GRABTYPE
     {
         KNOCKOVER,
-        STANDING
+        STANDING,
+        PICKUP
     }
 
     public virtual Character GetParentCharacter()

@@ -5,7 +5,8 @@ public enum TOOLTYPE
     SHOVEL,
     HACKINGTOOL,
     GPS,
-    GPSCOMPASS
+    GPSCOMPASS,
+    CUTTER
 }
 
 public class GPSNavigator : Gun

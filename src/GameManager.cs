@@ -370,7 +370,7 @@ public class GameManager : MonoBehaviour
     {
         yield return new WaitForSecondsRealtime(_delay);
         rCanvasManager.SwitchToMenu(rCanvasManager.Credits);
-        rPlayer.DisablePlayerInput(active: true);
+        rPlayer.DisablePlayerInput(val: true);
     }
 
     IEnumerator WaitForStandupHint()

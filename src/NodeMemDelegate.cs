@@ -1,0 +1,4 @@
+/// <summary>
+/// Called by AIPerception when it discovers a node.
+/// </summary>
+public delegate void NodeMemDelegate(NodeMemory mem);
