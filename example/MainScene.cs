@@ -41,6 +41,7 @@ public static class MainScene
         saveManager.RegisteredPrefabs.Add(pr_Player.GetComponent<SaveableObject>());
         saveManager.RegisteredPrefabs.Add(pr_Gun.GetComponent<SaveableObject>());
         saveManager.RegisteredPrefabs.Add(pr_Medkit.GetComponent<SaveableObject>());
+        StandIn.Validate(save);
 
         GameObject player = Object.Instantiate(pr_Player, new Vector3(0, 1, 0), Quaternion.identity);
         player.name = "Player";
@@ -170,12 +171,14 @@ public static class MainScene
         StandIn.Set(inventory, "ref_Holsters", new Transform[] { Child(player, "Holster").transform });
 
         GameObject prone = Child(player, "ProneCollider");
-        prone.AddComponent<CapsuleCollider>().direction = 2;
+        CapsuleCollider proneCapsule = prone.AddComponent<CapsuleCollider>();
+        proneCapsule.direction = 2;
+        proneCapsule.center = new Vector3(0, 0.5f, 0);
         prone.SetActive(false);
         GameObject ledge = Child(player, "LedgeScanner");
         ledge.transform.localPosition = new Vector3(0, 1.5f, 0.7f);
         GameObject groundedScanPoint = Child(player, "GroundedLedgeScanPoint");
-        groundedScanPoint.transform.localPosition = new Vector3(0, 0.8f, 0.7f);
+        groundedScanPoint.transform.localPosition = new Vector3(0, 2f, 0.7f);
         LedgeScanner scanner = ledge.AddComponent<LedgeScanner>();
         StandIn.Set(scanner, "GroundedLedgeScanPoint", groundedScanPoint.transform);
 
@@ -196,8 +199,11 @@ public static class MainScene
         StandIn.Set(fpc, "ledgeScanner", scanner);
         StandIn.Set(fpc, "WeaponDistanceMeasureOrigin", cam.transform);
         StandIn.Set(fpc, "ProneCollider", prone);
-        StandIn.Set(fpc, "fSpeed", 40f);
-        StandIn.Set(fpc, "fJumpForce", 5f);
+        StandIn.Set(fpc, "fSpeed", 600f);
+        StandIn.Set(fpc, "fDrag", 5f);
+        StandIn.Set(fpc, "fJumpForce", 300f);
+        StandIn.Set(fpc, "Falldamage", 1f);
+        StandIn.Set(fpc, "FallDamageThreshold", 75f);
         fpc.rbody = body;
         StandIn.Validate(player);
         return player;

@@ -173,7 +173,7 @@ public class FirstPersonCharacter : Character
         rbody = GetComponent<Rigidbody>();
 
         gm = GameManager.getInstance();
-        gm.rPlayer = this;
+        GameManager.SetPlayer(this);
         canvas = gm.rCanvasManager;
         if (canvas) canvas.UpdateHealth(Health, MaxHealth);
 
@@ -732,11 +732,11 @@ public class FirstPersonCharacter : Character
     {
         if (grounded || iAirJumps > 0)
         {
-            // The cooldown is added to the current time, so this check passes on every call after
-            // the first.
-            if (fLastJumpTime <= Time.time + fJumpCooldown)
+            // A jump needs fJumpCooldown seconds since the last one; on slippery ground one
+            // second more.
+            if (fLastJumpTime + fJumpCooldown <= Time.time)
             {
-                if (bSlippery && fLastJumpTime <= Time.time + fJumpCooldown + 1f)
+                if (bSlippery && Time.time < fLastJumpTime + fJumpCooldown + 1f)
                     return;
                 fLastJumpTime = Time.time;
                 Vector3 JumpAngle = Vector3.up;
@@ -759,9 +759,9 @@ public class FirstPersonCharacter : Character
                     JumpAngle = v_GroundNormal.normalized;
                 }
                 rbody.AddForce(JumpAngle * fJumpForce * LastSlopeVal);
-                // This also runs on ground jumps, and SetGrounded(false) below resets iAirJumps to
-                // iMaxAirJumps right after.
-                iAirJumps--;
+                // Only jumps in the air use up an air jump; landing refills them (SetGrounded).
+                if (!grounded)
+                    iAirJumps--;
                 rbody.drag = fAirDrag;
                 SetGrounded(false);
             }
@@ -904,8 +904,8 @@ public class FirstPersonCharacter : Character
         }
 
         // Grab requests fail during grab immunity, while standing up, while airborne, or while
-        // holding a Shield.
-        if (GrabImmunityEndTime > Time.time || bStandingUpMode || !grounded || ref_Gun is Shield)
+        // holding a Shield; a release is always taken (a carried player is airborne).
+        if (_active && (GrabImmunityEndTime > Time.time || bStandingUpMode || !grounded || ref_Gun is Shield))
         {
             return null;
         }
@@ -1099,6 +1099,8 @@ public class FirstPersonCharacter : Character
         {
             grounded = true;
             rbody.drag = fDrag;
+            // Landing refills the air jumps to iMaxAirJumps.
+            iAirJumps = iMaxAirJumps;
         }
         else
         {
@@ -1108,8 +1110,6 @@ public class FirstPersonCharacter : Character
             // Clearing the normal makes later angle checks against it return 0 degrees, which
             // counts as walkable.
             v_GroundNormal = Vector3.zero;
-            // Leaving the ground refills the air jumps to iMaxAirJumps.
-            iAirJumps = iMaxAirJumps;
             LastGroundedPos = transform.position;
         }
     }

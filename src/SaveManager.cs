@@ -37,6 +37,22 @@ public class SaveManager : MonoBehaviour
         {
             sTime = Time.time;
         }
+        OnValidate();
+    }
+
+    /// <summary>
+    /// Gives every registered prefab that allows registration its index in RegisteredPrefabs, so
+    /// its instances carry the index into saves.
+    /// </summary>
+    void OnValidate()
+    {
+        for (int i = 0; i < RegisteredPrefabs.Count; i++)
+        {
+            if (RegisteredPrefabs[i].AllowRegistration())
+            {
+                RegisteredPrefabs[i].PrefabIdx = i;
+            }
+        }
     }
 
     void OnEnable()
@@ -45,6 +61,14 @@ public class SaveManager : MonoBehaviour
 
     void Update()
     {
+        // A load started in another scene finishes here, on the new scene's first frame, once
+        // every object of it has started.
+        if (FileNameDelayed != null)
+        {
+            string filename = FileNameDelayed;
+            FileNameDelayed = null;
+            Load(filename);
+        }
         // Play time advances with scaled time, so a timeScale of zero pauses the clock.
         sTime += Time.deltaTime;
         if (Input.GetKeyDown(KeyCode.F5) && !GameManager.isGameover())
@@ -124,7 +148,7 @@ public class SaveManager : MonoBehaviour
         else
         {
             SaveFile saveFile = JsonUtility.FromJson<SaveFile>(jsonFile);
-            string Code = saveFile.VersionCode;
+            string Code = Instance.str_VersionCode;
             // Compares only the prefix of the current version code as long as the saved code, e.g.
             // saved "1.2" against current "1.2.7" compares "1.2" with "1.2" and passes; a saved
             // code longer than the current one must match it in full.

@@ -7,24 +7,24 @@ namespace UnityEngine
     public struct Bounds : IEquatable<Bounds>
     {
         private Vector3 m_Center;
-        private Vector3 m_Extents;
+        private Vector3 m_Extent;
 
         public Bounds(Vector3 center, Vector3 size)
         {
             m_Center = center;
-            m_Extents = size * 0.5f;
+            m_Extent = size * 0.5f;
         }
 
         public Vector3 center { get => m_Center; set => m_Center = value; }
-        public Vector3 size { get => m_Extents * 2f; set => m_Extents = value * 0.5f; }
-        public Vector3 extents { get => m_Extents; set => m_Extents = value; }
-        public Vector3 min { get => m_Center - m_Extents; set => SetMinMax(value, max); }
-        public Vector3 max { get => m_Center + m_Extents; set => SetMinMax(min, value); }
+        public Vector3 size { get => m_Extent * 2f; set => m_Extent = value * 0.5f; }
+        public Vector3 extents { get => m_Extent; set => m_Extent = value; }
+        public Vector3 min { get => m_Center - m_Extent; set => SetMinMax(value, max); }
+        public Vector3 max { get => m_Center + m_Extent; set => SetMinMax(min, value); }
 
         public void SetMinMax(Vector3 min, Vector3 max)
         {
-            m_Extents = (max - min) * 0.5f;
-            m_Center = min + m_Extents;
+            m_Extent = (max - min) * 0.5f;
+            m_Center = min + m_Extent;
         }
 
         public bool Contains(Vector3 point)
@@ -47,8 +47,8 @@ namespace UnityEngine
             Encapsulate(bounds.max);
         }
 
-        public void Expand(float amount) => m_Extents += new Vector3(amount, amount, amount) * 0.5f;
-        public void Expand(Vector3 amount) => m_Extents += amount * 0.5f;
+        public void Expand(float amount) => m_Extent += new Vector3(amount, amount, amount) * 0.5f;
+        public void Expand(Vector3 amount) => m_Extent += amount * 0.5f;
 
         // The point of the box nearest to 'point' (the point itself when inside).
         public Vector3 ClosestPoint(Vector3 point) => Vector3.Min(Vector3.Max(point, min), max);
@@ -84,10 +84,10 @@ namespace UnityEngine
         public static bool operator ==(Bounds a, Bounds b) => a.center == b.center && a.extents == b.extents;
         public static bool operator !=(Bounds a, Bounds b) => !(a == b);
 
-        public bool Equals(Bounds other) => m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents);
+        public bool Equals(Bounds other) => m_Center.Equals(other.m_Center) && m_Extent.Equals(other.m_Extent);
         public override bool Equals(object other) => other is Bounds b && Equals(b);
-        public override int GetHashCode() => HashCode.Combine(m_Center, m_Extents);
+        public override int GetHashCode() => HashCode.Combine(m_Center, m_Extent);
 
-        public override string ToString() => "Center: " + m_Center + ", Extents: " + m_Extents;
+        public override string ToString() => "Center: " + m_Center + ", Extents: " + m_Extent;
     }
 }

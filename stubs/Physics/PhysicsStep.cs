@@ -121,7 +121,7 @@ namespace UnityEngine
 
             bool dynA = ra != null && ra.IsDynamic, dynB = rb != null && rb.IsDynamic;
             if (!dynA && !dynB) return null;
-            if (!Contact(bounds[i], bounds[j], ContactOffset, out Vector3 normal, out float depth)) return null;
+            if (!ShapeContact(a, b, bounds[i], bounds[j], out Vector3 normal, out float depth)) return null;
 
             Vector3 vA = ra != null && before.TryGetValue(ra, out Vector3 va) ? va : Vector3.zero;
             Vector3 vB = rb != null && before.TryGetValue(rb, out Vector3 vb) ? vb : Vector3.zero;
@@ -161,6 +161,33 @@ namespace UnityEngine
                 point = ContactPointOf(bounds[i], bounds[j], normal),
                 relativeVelocity = vB - vA, impulse = impulse
             };
+        }
+
+        // As Contact, but a capsule against another shape's box goes by the capsule's rounded surface, so it
+        // rides over a low edge as in Unity; other pairs (and a capsule whose core is inside the box) by boxes.
+        private static bool ShapeContact(Collider a, Collider b, Bounds ba, Bounds bb, out Vector3 normal, out float depth)
+        {
+            if (a is CapsuleCollider ca && !(b is CapsuleCollider) && CapsuleContact(ca, bb, out normal, out depth)) return depth > -ContactOffset;
+            if (b is CapsuleCollider cb && !(a is CapsuleCollider) && CapsuleContact(cb, ba, out normal, out depth))
+            {
+                normal = -normal;
+                return depth > -ContactOffset;
+            }
+            return Contact(ba, bb, ContactOffset, out normal, out depth);
+        }
+
+        // Nearest points of the capsule's core segment and the box (by alternating projections): the normal
+        // from the box toward the capsule and how deep the capsule reaches in. False when the core is inside.
+        private static bool CapsuleContact(CapsuleCollider c, Bounds box, out Vector3 normal, out float depth)
+        {
+            ShapeMath.CapsuleOf(c.transform, c.center, c.radius, c.height, c.direction, out Vector3 p0, out Vector3 p1, out float r);
+            Vector3 p = ShapeMath.ClosestOnSegment(box.center, p0, p1);
+            for (int k = 0; k < 4; k++) p = ShapeMath.ClosestOnSegment(box.ClosestPoint(p), p0, p1);
+            Vector3 gap = p - box.ClosestPoint(p);
+            float dist = gap.magnitude;
+            normal = dist > 1e-5f ? gap / dist : Vector3.zero;
+            depth = r - dist;
+            return dist > 1e-5f;
         }
 
         // Axis-aligned boxes a and b within `margin` of each other: the shortest way to move a out of b

@@ -44,14 +44,15 @@ namespace UnityEngine.Rendering.PostProcessing
 
         [System.NonSerialized] private PostProcessProfile ownProfile;
 
-        // As the package does: the first read gives this volume its own copy of the shared profile.
+        // As the package does: the first read gives this volume its own profile, a copy of the shared one if set.
         public PostProcessProfile profile
         {
             get
             {
-                if (ownProfile == null && sharedProfile != null)
+                if (ownProfile == null)
                 {
                     ownProfile = new PostProcessProfile();
+                    if (sharedProfile == null) return ownProfile;
                     ownProfile.name = sharedProfile.name + " (Instance)";
                     foreach (PostProcessEffectSettings effect in sharedProfile.settings)
                     {

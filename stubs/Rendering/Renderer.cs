@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Renderer / MeshRenderer / SkinnedMeshRenderer (Unity engine): material and mesh state, nothing drawn.
+// Stand-in for UnityEngine.Renderer / MeshRenderer / SkinnedMeshRenderer / MeshFilter (Unity engine): material and mesh state, nothing drawn.
 namespace UnityEngine
 {
     public class Renderer : Component
