@@ -108,6 +108,11 @@ public static class MainScene
         pr_Projectile = new GameObject("Projectile");
         pr_Projectile.AddComponent<Projectile>();
         StandIn.Set(pr_Projectile.GetComponent<Projectile>(), "Speed", 100f);
+        // Its impacts leave a mark on any surface.
+        MaterialImpactContainer impacts = pr_Projectile.AddComponent<MaterialImpactContainer>();
+        impacts.ImpactEffects = new GameObject[] { StandIn.MakePrefab(new GameObject("ImpactMark")) };
+        StandIn.Set(pr_Projectile.AddComponent<EffectsContainer>(), "EffectsByMaterial", new MaterialImpactContainer[] { impacts });
+        StandIn.Set(pr_Projectile.GetComponent<Projectile>(), "Pr_ImpactEffects", pr_Projectile.GetComponent<EffectsContainer>());
         pr_Projectile = StandIn.MakePrefab(pr_Projectile);
         pr_Gun = StandIn.MakePrefab(MakeGun());
         pr_Medkit = StandIn.MakePrefab(MakeMedkit());
@@ -148,12 +153,13 @@ public static class MainScene
         capsule.radius = 0.4f;
         Inventory inventory = player.AddComponent<Inventory>();
         Animator animator = player.AddComponent<Animator>();
-        animator.AddEvent("Reload", 0.5f, "ReloadAddAmmo");
-        animator.AddEvent("Cycle", 0.3f, "Cycle");
+        animator.AddEvent("Reloading", 0.5f, "ReloadAddAmmo");
+        animator.AddEvent("CycleGun", 0.3f, "Cycle");
         animator.AddEvent("Throw", 0.3f, "OnThrow");
         animator.AddEvent("Speed", 0f, "Footstep");
 
         GameObject centerOfMass = Child(player, "CenterOfMass");
+        centerOfMass.transform.localPosition = new Vector3(0, 1, 0);
         GameObject cameraParent = Child(player, "CameraParent");
         cameraParent.transform.localPosition = new Vector3(0, 0.7f, 0);
         GameObject cam = Child(cameraParent, "Camera");

@@ -23,7 +23,7 @@ public class AINeeds : MonoBehaviour {
     private TargetCheckDelegate CheckSightlineDelegate = null;
     [SerializeField, HideInInspector] Character selfCharacter;
 
-    void Start() {
+    void OnEnable() {
         StartCoroutine(UpdateNeeds());
     }
 
@@ -52,8 +52,7 @@ public class AINeeds : MonoBehaviour {
     }
 
     /// <summary>
-    /// bActive is checked once per tick. Once it is false the coroutine ends, and Start does not
-    /// restart it.
+    /// bActive is checked once per tick. Once it is false the coroutine ends until the next enable.
     /// </summary>
     IEnumerator UpdateNeeds()
     {

@@ -52,8 +52,8 @@ public class AINode : MonoBehaviour {
     }
 
     /// <summary>
-    /// Returns the node to keep targeting, or null. With no character given, a single-use or
-    /// used-up node is destroyed.
+    /// Returns the node to keep targeting, or null. A node without an owning character is destroyed
+    /// when single-use or used up.
     /// </summary>
     public virtual AINode Consume(ComponentAI.CAICharacter character, float multiplier = 1) {
 
@@ -66,7 +66,7 @@ public class AINode : MonoBehaviour {
 
         SatisfyValue -= ConsumeRate * multiplier;
 
-        if (!character) {
+        if (!this.character) {
 
             if (bDestroyOnUsed || SatisfyValue <= 0) {
 
@@ -77,9 +77,8 @@ public class AINode : MonoBehaviour {
             }
         }
 
-        // With a character given, SatisfyValue still drops but the node is kept and null is
-        // returned.
-        return character ? null : this;
+        // A character's node is kept and gives no next target; other nodes stay the target.
+        return this.character ? null : this;
     }
 
     void OnDrawGizmos() {

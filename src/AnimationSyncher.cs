@@ -82,9 +82,8 @@ public class AnimationSyncher : MonoBehaviour
     }
     private float Lerp()
     {
-        // Without LockToNavmesh, LeadPosition keeps its last value and is not refreshed from
-        // LeadPoint.
-        if (LockToNavmesh) LeadPosition = GetProjectedPos(LeadPoint.position);
+        // Only with LockToNavmesh is the lead position projected onto the navmesh.
+        LeadPosition = LockToNavmesh ? GetProjectedPos(LeadPoint.position) : LeadPoint.position;
 
         float distance = Vector3.Distance(LeadPosition, FollowPoint.position);
         // Clamped to the remaining distance so one step never overshoots the lead position.
@@ -108,8 +107,8 @@ public class AnimationSyncher : MonoBehaviour
     }
     private Vector3 GetProjectedPos(Vector3 pos)
     {
-        // Returns the point unprojected when ProjectToNavmesh is true.
-        if (ProjectToNavmesh) return pos;
+        // Returns the point unprojected when ProjectToNavmesh is false.
+        if (!ProjectToNavmesh) return pos;
 
         Vector3 projectedPoint;
         UnityEngine.AI.NavMeshHit hit;

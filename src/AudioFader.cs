@@ -75,19 +75,18 @@ public class AudioFader : MonoBehaviour
             return;
         }
 
-        // The new clip replaces the one on whichever source is currently louder, and the fade
-        // target stays on that source.
+        // The new clip starts on the quieter source and the fade moves over to it.
         if(fade >= 0.5f)
-        {
-            SourceB.clip = clip;
-            SourceB.Play();
-            fadeTarget = 1;
-        }
-        else if(fade < 0.5f)
         {
             SourceA.clip = clip;
             SourceA.Play();
             fadeTarget = 0;
+        }
+        else if(fade < 0.5f)
+        {
+            SourceB.clip = clip;
+            SourceB.Play();
+            fadeTarget = 1;
         }
     }
 }

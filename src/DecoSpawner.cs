@@ -17,6 +17,7 @@ public class DecoSpawner : MonoBehaviour
     // Start is called before the first frame update
     private void Start()
     {
+        SpawnOnTerrain();
     }
 
 

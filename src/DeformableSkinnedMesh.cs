@@ -38,6 +38,7 @@ public class DeformableSkinnedMesh : DamageManager {
         {
             mat = GetComponent<Renderer>().material;
             modifiedMesh = Instantiate(meshRenderer.sharedMesh);
+            ConfigureDamageMesh();
         }
     }
 
@@ -103,7 +104,7 @@ public class DeformableSkinnedMesh : DamageManager {
                 if (distance < dam)
                 {
                     // Each hit moves a vertex a quarter of the way per unit multiplier toward its
-                    // pushed position; pushedVerts must be filled first.
+                    // pushed position (pushedVerts is filled at Start).
                     verts[i] += (pushedVerts[i] - verts[i]) * DeformMultipler *  0.25F * 1;
                 }
 
@@ -123,7 +124,7 @@ public class DeformableSkinnedMesh : DamageManager {
 
            
                 } 
-        base.TakeDamageDeform(_damage, DeformMultipler,_impact, _direction, _bleed);
+        base.TakeDamageDeform(_damage, DeformMultipler,_impact, _direction, _bleed, _byPlayer);
 
     }
 

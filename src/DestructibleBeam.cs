@@ -42,8 +42,8 @@ public class DestructibleBeam : MonoBehaviour, IDamageable<int>
     void EditorSetup()
     {
         // Removes every child (previous segment and caps) before rebuilding, so re-enabling in the
-        // editor never stacks duplicates.
-        for (int i = 0; i < transform.childCount; i++)
+        // editor never stacks duplicates. Backwards, as each removal shifts the later children down.
+        for (int i = transform.childCount - 1; i >= 0; i--)
         {
             DestroyImmediate(transform.GetChild(i).gameObject);
         }
@@ -135,9 +135,9 @@ public class DestructibleBeam : MonoBehaviour, IDamageable<int>
         // The clone copies the current serialized state, so its fields are overwritten before its
         // Start runs the rebuild.
         DestructibleBeam _b = Instantiate(this);
-        // Example: Length 4, breakPoint 2.5, BreakGap 0.1 gives the clone Length 1.4 at offset
-        // 2.6.
-        _b.Length = Length - breakPoint - BreakGap;
+        // The upper part runs from the gap to this part's top (offset + Length). Example: offset 0,
+        // Length 4, breakPoint 2.5, BreakGap 0.1 gives the clone Length 1.4 at offset 2.6.
+        _b.Length = offset + Length - breakPoint - BreakGap;
         _b.offset = breakPoint + BreakGap;
         _b.bHasRigidBody = true;
         _b.bBreaks[0] = true;

@@ -35,8 +35,9 @@ public class DestructibleObject : SaveableObject, IDamageable<int>
 
             if (bRemoveOnDestruct){
 
-                // Active children are detached so they survive the object being destroyed.
-                for (int i = 0; i < transform.childCount; i++)
+                // Active children are detached so they survive the object being destroyed; the loop
+                // runs backwards so detaching one does not skip the next.
+                for (int i = transform.childCount - 1; i >= 0; i--)
                 {
                     if (transform.GetChild(i).gameObject.activeSelf)
                     {

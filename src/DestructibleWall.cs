@@ -70,15 +70,18 @@ public class DestructibleWall : MonoBehaviour, IDamageable<int>
         // Every hit rebuilds the wall from nothing, so segments are never kept between hits.
         Clear();
         print("Generate Wall");
-        // The grid is made again here with every cell intact, so a cell cleared in TakeDamage is
-        // filled again before the layout runs.
-        grid = new bool[width, height];
-
-        for (int x=0;x<width; x++)
+        // The grid is made once with every cell intact; cells cleared in TakeDamage stay cleared
+        // for the layout.
+        if (grid == null)
         {
-            for (int y=0;y<height;y++)
+            grid = new bool[width, height];
+
+            for (int x=0;x<width; x++)
             {
-                grid[x, y] = true;
+                for (int y=0;y<height;y++)
+                {
+                    grid[x, y] = true;
+                }
             }
         }
 

@@ -332,11 +332,15 @@ public class FirstPersonCharacter : Character
                 {
                     if (targetedUseObject != null && targetedUseObject != ref_Gun && targetedUseObject.IsUsable())
                     {
+                        // The seat taken is not targeted until a release of Use that uses nothing, so
+                        // a press that gets out of it does not seat the player again.
+                        controlledObject = targetedUseObject as CarSeat;
                         targetedUseObject.Use(this);
                         targetedUseObject = null;
                     }
                     else
                     {
+                        controlledObject = null;
                         if (bShieldEnabled && ref_timeShield != null)
                         {
                             ref_timeShield.gameObject.SetActive(!ref_timeShield.isActiveAndEnabled);
@@ -976,7 +980,7 @@ public class FirstPersonCharacter : Character
 
             if (targetedUseObject.GetTransform() != null)
             {
-                if (Vector3.Distance(targetWorldHit, transform.position) > UseRange || !CheckBlocked(targetedUseObject.GetTransform().GetComponent<Collider>().bounds.center))
+                if (Vector3.Distance(targetWorldHit, transform.position) > UseRange || CheckBlocked(targetedUseObject.GetTransform().GetComponent<Collider>().bounds.center))
                 {
                     targetedUseObject = null;
                 }
@@ -1364,7 +1368,7 @@ public class FirstPersonCharacter : Character
         // routine.
         while (Vector3.Distance(transform.position, vTarget) > 1.5f)
         {
-            transform.position = Vector3.Slerp(transform.position, vTarget, Time.deltaTime * fSpeed);
+            transform.position = Vector3.Lerp(transform.position, vTarget, Time.deltaTime * fSpeed);
             yield return null;
         }
         yield return new WaitForSeconds(1);
@@ -1484,9 +1488,9 @@ public class FirstPersonCharacter : Character
             yield return new WaitForSeconds(_Delay);
             HolsterGun(null);
 
-            // _newGun can be null here, and the else branch then passes null, which means the
-            // current gun.
-            if (_newGun != null)
+            // The gun queued last is put in the hands (a switch during the wait replaced it); when
+            // the last request was for no gun, this call's gun goes to the holster instead.
+            if (QueuedGun != null)
             {
                 ref_Gun = QueuedGun;
                 QueuedGun = null;
@@ -1532,7 +1536,9 @@ public class FirstPersonCharacter : Character
             if (_gun.Holsterable && inventory.PutInHolster(_gun))
             {
                 Debug.Log("put in Holster: " + _gun);
-                _gun = null;
+                // The held gun, once in the holster, is no longer in the hands.
+                if (_gun == ref_Gun)
+                    ref_Gun = null;
                 GameManager.getInstance().UpdateAmmoCount(this);
             }
             else

@@ -8,10 +8,9 @@ public class GrabTrigger : MonoBehaviour
 
     void OnTriggerStay(Collider other)
     {
-        // Looked up on this trigger's own GameObject; grabbing is retried every physics step while
-        // a collider stays inside.
-        var Dmg = GetComponent<IDamageable<int>>();
-        if(Dmg != null && ParentChar.GetTargetCharacter() == (CAICharacter)Dmg)
+        // Grabbing is retried every physics step while the target's collider stays inside.
+        var Dmg = other.GetComponent<IDamageable<int>>();
+        if(Dmg != null && ParentChar.GetTargetCharacter() == Dmg.GetParentCharacter())
         {
             ParentChar.TryGrab();
         }

@@ -47,8 +47,7 @@ public class NavigatorMapManager : MonoBehaviour
 			return;
 
         instance.Target = _target;
-        // Only stores the size; the camera size changes in SetScale.
-        instance.OrthographicSize = _scale;
+        SetScale(_scale);
 		instance.ref_mapCamera.enabled = true;
 		instance.StartCoroutine(instance.UpdateCameraPosition());
     }

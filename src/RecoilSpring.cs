@@ -88,12 +88,11 @@ public class RecoilSpring : MonoBehaviour
         Spring_Vel -= Spring_Vel * VelDamp * Time.deltaTime;
         Spring_AngularVel -= Spring_AngularVel * RotDamp * Time.deltaTime;
 
-        // Lerps from last frame's pose instead of the current transform, so the spring offset
-        // added above is dropped here.
-        transform.localPosition = Vector3.Lerp(LastPosition, TargetPos, Pos_RecoverySpeed * Time.deltaTime);
-        transform.localRotation = Quaternion.Lerp(LastRotation, TargetRot, Rot_RecoverySpeed * Time.deltaTime);
+        // Lerps from the current pose, so the spring offset added above shows and recovers.
+        transform.localPosition = Vector3.Lerp(transform.localPosition, TargetPos, Pos_RecoverySpeed * Time.deltaTime);
+        transform.localRotation = Quaternion.Lerp(transform.localRotation, TargetRot, Rot_RecoverySpeed * Time.deltaTime);
 
-        // Extra world offset is added after the lerp and saved into LastPosition below, so it
+        // Extra world offset is added after the lerp, which the next frame starts from, so it
         // builds up over frames.
         transform.position += offset;
 

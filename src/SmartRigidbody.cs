@@ -38,8 +38,7 @@ public class SmartRigidbody : MonoBehaviour, IDamageable<int>  {
     }
     public void TakeDamage(int _damage, int _force = 0)
     {
-        // Integer division, so damage below 50 plays at zero strength.
-        playImpact(_damage / 50, transform.position);
+        playImpact(_damage / 50f, transform.position);
 
         if (bFrozen)
         {
@@ -50,7 +49,7 @@ public class SmartRigidbody : MonoBehaviour, IDamageable<int>  {
 
     public void TakeDamage(ProjectileHit _hit)
     {
-        playImpact(_hit.iDamage / 50, _hit.vPoint);
+        playImpact(_hit.iDamage / 50f, _hit.vPoint);
         // The hit direction is normalised, so the push size comes from fForce only.
         rbody.AddForceAtPosition(Vector3.Normalize(_hit.vDirection) * _hit.fForce, _hit.vPoint);
 
@@ -128,7 +127,7 @@ public class SmartRigidbody : MonoBehaviour, IDamageable<int>  {
                 dam.TakeDamage(
                     new ProjectileHit(
                         contact.point,
-                        collision.relativeVelocity,
+                        contact.point,
                         rbody.velocity,
                         contact.normal,
                         damage,

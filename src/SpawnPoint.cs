@@ -32,10 +32,9 @@ public class SpawnPoint : SaveableObjectSerializeAll
         {
             yield return new WaitForSeconds(fDelay);
         }
-        // Adds a random change in [max(-iSpawns, min(iSpawns - iSpawnsJitter, iSpawnsJitter)),
-        // iSpawnsJitter); the upper bound is exclusive. With iSpawns 5 and jitter 2, the range is
-        // [2, 2), which Unity returns as 2, giving 7.
-        iSpawns += UnityEngine.Random.Range(Mathf.Clamp(iSpawns - iSpawnsJitter, -iSpawns, iSpawnsJitter), iSpawnsJitter);
+        // Adds a random change in [max(-iSpawns, -iSpawnsJitter), iSpawnsJitter); the upper bound
+        // is exclusive. With iSpawns 5 and jitter 2, 3 to 6 are spawned.
+        iSpawns += UnityEngine.Random.Range(Mathf.Clamp(-iSpawnsJitter, -iSpawns, iSpawnsJitter), iSpawnsJitter);
 
         while (iSpawns > 0)
         {

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -93,13 +94,16 @@ public class Spawner : MonoBehaviour
 
     private void startSpawning()
     {
+        StartCoroutine(SpawnList());
     }
 
-    private void SpawnList()
+    /// <summary>
+    /// Drains the queue on the main thread, once a frame.
+    /// </summary>
+    private IEnumerator SpawnList()
     {
         while (true)
         {
-            print("Threadstarted " + effectsToSpawn.Count);
             if (effectsToSpawn.Count != 0)
             {
                 foreach (ImpactEffect E in effectsToSpawn)
@@ -115,9 +119,8 @@ public class Spawner : MonoBehaviour
                 }
                 // The queue is replaced, not cleared, after each drain.
                 effectsToSpawn = new List<ImpactEffect>();
-                System.Threading.Thread.Sleep(10000);
             }
-
+            yield return null;
         }
     }
 

@@ -367,8 +367,7 @@ namespace ComponentAI
         public void OnFootstep(int idx)
         {
 
-            // This branch only runs when idx is greater than the array length.
-            if (LegIKs.Length < idx)
+            if (idx < LegIKs.Length)
             {
                 LegIKs[idx].OnAnimLockEvent(true);
 

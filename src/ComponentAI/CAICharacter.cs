@@ -94,7 +94,6 @@ namespace ComponentAI
             gm = GameManager.getInstance();
             AImanager = AIManager.getInstance();
 
-            AImanager.RegisterNewCharacter(this);
             cPerception.Setup(OnDiscoverNode);
             cNeeds.Setup(OnNeedChange);
 
@@ -675,10 +674,9 @@ namespace ComponentAI
 
         public override Transform SetGrabbedmode(bool _value, GRABTYPE GrabType = GRABTYPE.KNOCKOVER)
         {
-            // Only knock-over grabs are accepted, and only without a current grab and with a grab
-            // point set. This early return also applies when releasing (_value false) while
-            // grabbed, so bGrabbed is not cleared here.
-            if (bGrabbed == true || GrabType != GRABTYPE.KNOCKOVER || rGrabPoint == null)
+            // Only knock-over grabs are accepted, only when the grab state changes and with a grab
+            // point set.
+            if (bGrabbed == _value || GrabType != GRABTYPE.KNOCKOVER || rGrabPoint == null)
                 return null;
 
             base.SetGrabbedmode(_value, GrabType);

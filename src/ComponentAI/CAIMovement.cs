@@ -420,6 +420,8 @@ namespace ComponentAI
         // Move AI towards location
         public void Goto(Vector3 target)
         {
+            vTargetPosition = target;
+            TargetObject = null;
             navAgent.SetDestination(target);
         }
 

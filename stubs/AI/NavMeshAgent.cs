@@ -115,7 +115,8 @@ namespace UnityEngine.AI
             if (distance <= m_StoppingDistance)
                 return;
 
-            float step = Mathf.Min(m_Speed * Time.deltaTime, distance - m_StoppingDistance);
+            // A whole step, as Unity's agent brakes inside the stopping distance rather than on it.
+            float step = Mathf.Min(m_Speed * Time.deltaTime, distance);
             Vector3 move = desiredVelocity.normalized * step;
             transform.position += move;
             if (Time.deltaTime > 0f)

@@ -167,7 +167,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject src, GameObject parent, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(src.name)
+            var go = new GameObject(src.name, src.transform is RectTransform ? new[] { typeof(RectTransform) } : null)
             {
                 tag = src.tag, layer = src.layer, isStatic = src.isStatic,
                 m_ActiveSelf = src.m_ActiveSelf

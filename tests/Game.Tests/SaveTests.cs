@@ -6,7 +6,7 @@ using Xunit;
 /// <summary>Jobs S1–S5: saving and loading.</summary>
 public class SaveTests : SceneTest
 {
-    static string SaveFile(string name)
+    static string SavePath(string name)
     {
         return Path.Combine(Application.persistentDataPath, "Saves", name + ".json");
     }
@@ -22,7 +22,7 @@ public class SaveTests : SceneTest
         player.Health = 120;
         Vector3 saved = player.transform.position;
         Press(KeyCode.F5);
-        Assert.True(File.Exists(SaveFile("Quicksave")));
+        Assert.True(File.Exists(SavePath("Quicksave")));
 
         player.transform.position = new Vector3(6, 1, 6);
         player.Health = 40;
@@ -52,8 +52,8 @@ public class SaveTests : SceneTest
         player.Health = 0;
         Press(KeyCode.F5);
         new GameObject("Events").AddComponent<PlayerEvents>().AutoSave();
-        Assert.False(File.Exists(SaveFile("Quicksave")));
-        Assert.False(File.Exists(SaveFile("Autosave")));
+        Assert.False(File.Exists(SavePath("Quicksave")));
+        Assert.False(File.Exists(SavePath("Autosave")));
     }
 
     [Fact]
@@ -91,6 +91,50 @@ public class SaveTests : SceneTest
     }
 
     [Fact]
+    public void S1_SubObjectsAreSavedWithTheirParentAndMissingOnesStayRemoved()
+    {
+        LoadMain();
+        GameObject crate = Make("Crate", Vector3.zero, typeof(SaveableObject));
+        SaveableObject lid = Make("Lid", Vector3.zero, typeof(SaveableObject)).GetComponent<SaveableObject>();
+        SaveableObject label = Make("Label", Vector3.zero, typeof(SaveableObject)).GetComponent<SaveableObject>();
+        lid.transform.SetParent(crate.transform);
+        label.transform.SetParent(crate.transform);
+        crate.GetComponent<SaveableObject>().SubSaveableObjects = new[] { lid, label };
+        GameObject prefab = StandIn.MakePrefab(crate);
+        SaveManager.Instance.RegisteredPrefabs.Add(prefab.GetComponent<SaveableObject>());
+        StandIn.Validate(SaveManager.Instance.gameObject);
+
+        SaveableObject copy = Object.Instantiate(prefab, new Vector3(5, 0, 5), Quaternion.identity).GetComponent<SaveableObject>();
+        copy.SubSaveableObjects[0].transform.position = new Vector3(5, 2, 5);
+        Object.Destroy(copy.SubSaveableObjects[1]);
+        StandIn.Step();
+        Press(KeyCode.F5);
+        Press(KeyCode.F9);
+
+        SaveableObject[] all = Object.FindObjectsOfType<SaveableObject>();
+        Assert.Equal(new Vector3(5, 2, 5), Assert.Single(all, s => s.name == "Lid").transform.position);
+        Assert.DoesNotContain(all, s => s.name == "Label");
+    }
+
+    [Fact]
+    public void S1_CulledCharactersAreStillSaved()
+    {
+        LoadMain();
+        GameObject prefab = StandIn.MakePrefab(Make("Beast", Vector3.zero, typeof(Character)));
+        prefab.GetComponent<Character>().bAllowCulling = true;
+        SaveManager.Instance.RegisteredPrefabs.Add(prefab.GetComponent<Character>());
+        StandIn.Validate(SaveManager.Instance.gameObject);
+        GameObject beast = Object.Instantiate(prefab, new Vector3(300, 0, 0), Quaternion.identity);
+        StandIn.Run(5.5f);
+        Assert.False(beast.activeSelf);
+
+        Press(KeyCode.F5);
+        Press(KeyCode.F9);
+        Character loaded = Assert.Single(Object.FindObjectsOfType<Character>(), c => c.name == "Beast(Clone)");
+        Assert.Equal(300, loaded.transform.position.x);
+    }
+
+    [Fact]
     public void S2_SaveTriggerAutosavesOnceAndCanvasLoadRestoresIt()
     {
         FirstPersonCharacter player = LoadMain();
@@ -102,26 +146,27 @@ public class SaveTests : SceneTest
         GameObject trigger = Object.Instantiate(prefab, new Vector3(10, 1, 0), Quaternion.identity);
         player.transform.position = new Vector3(10, 1, 0);
         StandIn.Step(3);
-        Assert.True(File.Exists(SaveFile("Autosave")));
+        Assert.True(File.Exists(SavePath("Autosave")));
         Assert.Null(trigger.GetComponent<SaveTrigger>());
+        SaveFile autosave = JsonUtility.FromJson<SaveFile>(File.ReadAllText(SavePath("Autosave")));
+        Assert.DoesNotContain(autosave.AllSavedObjects, o => JsonUtility.FromJson<SaveObjData>(o).PrefabIdx == 3);
 
         player.transform.position = new Vector3(-5, 1, 0);
         GameManager.getInstance().rCanvasManager.Load();
         StandIn.Step();
         Assert.Equal(10, GameManager.GetPlayer().transform.position.x, 1);
-        Assert.Null(Object.FindObjectOfType<SaveTrigger>());
 
-        File.Delete(SaveFile("Autosave"));
+        File.Delete(SavePath("Autosave"));
         new GameObject("Events").AddComponent<PlayerEvents>().AutoSave();
-        Assert.True(File.Exists(SaveFile("Autosave")));
+        Assert.True(File.Exists(SavePath("Autosave")));
     }
 
     [Fact]
-    public void S3_SaveOfAnotherVersionIsRefusedWithWarning()
+    public void S3_SaveOfAnotherVersionIsRefusedWithWarningAShorterPrefixLoads()
     {
         FirstPersonCharacter player = LoadMain();
         Press(KeyCode.F5);
-        File.WriteAllText(SaveFile("Quicksave"), File.ReadAllText(SaveFile("Quicksave")).Replace("\"1.0\"", "\"2.0\""));
+        File.WriteAllText(SavePath("Quicksave"), File.ReadAllText(SavePath("Quicksave")).Replace("\"1.0\"", "\"2.0\""));
         player.transform.position = new Vector3(6, 1, 6);
         Press(KeyCode.F9);
 
@@ -130,6 +175,10 @@ public class SaveTests : SceneTest
         WarningMessage warning = GameManager.getInstance().rCanvasManager.ref_warningMessage;
         Assert.True(warning.gameObject.activeSelf);
         Assert.Equal("Save File could not be loaded", warning.transform.Find("Header").GetComponent<UnityEngine.UI.Text>().text);
+
+        File.WriteAllText(SavePath("Quicksave"), File.ReadAllText(SavePath("Quicksave")).Replace("\"2.0\"", "\"1\""));
+        Press(KeyCode.F9);
+        Assert.Equal(0, GameManager.GetPlayer().transform.position.x, 1);
     }
 
     [Fact]
