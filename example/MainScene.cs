@@ -58,8 +58,8 @@ public static class MainScene
         gm.MeleeLayerMask = ~(1 << 2);
         gm.EnvironmentOnlyLayerMask = 1;
         gm.UsableLayerMask = ~(1 << 2);
-        gm.SightMask = 1;
-        gm.AINodesMask = 1 << LayerMask.NameToLayer("AINodes");
+        gm.SightMask = 1 | AIUtil.AINodesLayerMask;
+        gm.AINodesMask = AIUtil.AINodesLayerMask;
         gm.TerrainTextureMaterials = new MatAudioPicker.MATERIAL[] { MatAudioPicker.MATERIAL.DEFAULT };
     }
 
@@ -177,6 +177,7 @@ public static class MainScene
         StandIn.Set(inventory, "ref_Holsters", new Transform[] { Child(player, "Holster").transform });
 
         GameObject prone = Child(player, "ProneCollider");
+        prone.tag = "Player";
         CapsuleCollider proneCapsule = prone.AddComponent<CapsuleCollider>();
         proneCapsule.direction = 2;
         proneCapsule.center = new Vector3(0, 0.5f, 0);

@@ -86,14 +86,14 @@ public class LegIK : MonoBehaviour
     {
         Transform current = Root;
         LegLength = 0;
-        // Sums bone lengths from Root down first children until the bone whose child is Tip;
-        // assumes the chain reaches Tip.
+        // Sums bone lengths from Root down first children until Tip is reached; assumes the chain
+        // reaches Tip.
         do
         {
             LegLength += Vector3.Distance(current.position, current.GetChild(0).position);
             current = current.GetChild(0);
         }
-        while (current.GetChild(0) != Tip);
+        while (current != Tip);
     }
     private Vector3 CheckForCollision()
     {

@@ -20,7 +20,7 @@ public class LineManager : MonoBehaviour
     void Update()
     {
         Wall = ReflectWall.Mesh.position - ReflectWall.Target.position;
-        InVector = ReflectIn.Mesh.position - ReflectIn.Target.position;
+        InVector = ReflectIn.Target.position - ReflectIn.Mesh.position;
         // The wall vector is used as the reflection normal, so the wall line must point
         // perpendicular to the surface.
         OutVector = Vector3.Reflect(InVector, Wall.normalized);

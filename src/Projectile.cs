@@ -143,9 +143,8 @@ public class Projectile : MonoBehaviour
                     moving = false;
                     if (bKeepChildren)
                     {
-                        // Detaching children during the loop shrinks childCount, so this index
-                        // skips every other child.
-                        for (int i = 0; i < transform.childCount; i++)
+                        // Detaching shrinks childCount, so the loop runs from the last child.
+                        for (int i = transform.childCount - 1; i >= 0; i--)
                         {
                             transform.GetChild(i).SetParent(null);
                         }

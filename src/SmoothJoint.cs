@@ -30,6 +30,6 @@ public class SmoothJoint : MonoBehaviour
     {
         Vector3 proj = Vector3.Project(_rbody.velocity, transform.position - Parent.transform.position + Offset);
         
-        return proj * _rbody.mass / Time.fixedDeltaTime;
+        return -proj * _rbody.mass / Time.fixedDeltaTime;
     }
 }

@@ -12,6 +12,8 @@ public class WarningTrigger : MonoBehaviour {
         if (other.gameObject.tag == "Player") {
             GameManager.getInstance().Pause();
             GameManager.getInstance().rCanvasManager.ref_warningMessage.Show(Header, Message);
+            if (once)
+                Destroy(this);
         }
     }
 

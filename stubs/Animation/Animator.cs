@@ -30,6 +30,8 @@ namespace UnityEngine
         [NonSerialized] private Dictionary<string, int> m_Ints = new Dictionary<string, int>();
         // Bools and triggers; a trigger stays set until ResetTrigger.
         [NonSerialized] private Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
+        // Bools set true with SetBool (not triggers): their state keeps looping while they stay true.
+        [NonSerialized] private HashSet<string> m_HeldBools = new HashSet<string>();
         [NonSerialized] private List<PendingEvent> m_Pending = new List<PendingEvent>();
         [NonSerialized] private float m_StateTime;
 
@@ -76,9 +78,15 @@ namespace UnityEngine
         {
             m_Bools[name] = value;
             if (value)
+            {
+                m_HeldBools.Add(name);
                 ArmEvents(name);
+            }
             else
+            {
+                m_HeldBools.Remove(name);
                 m_Pending.RemoveAll(p => p.animEvent.parameter == name);
+            }
         }
 
         public void SetTrigger(string name)
@@ -124,7 +132,8 @@ namespace UnityEngine
         // Host API: an animation event. When `parameter` is set (SetTrigger, SetBool true,
         // SetFloat, SetInteger), `method` is sent to this object `delay` seconds later, with
         // `argument` if given. An event already waiting is not armed again, so a parameter set
-        // every frame fires its event once every `delay` seconds.
+        // every frame fires its event once every `delay` seconds; a bool kept true (a looping
+        // state) fires it again every `delay` seconds until it is set false.
         public void AddEvent(string parameter, float delay, string method, object argument = null)
         {
             m_Events.Add(new AnimatorEvent { parameter = parameter, delay = delay, method = method, argument = argument });
@@ -155,6 +164,8 @@ namespace UnityEngine
                 if (p.timeLeft > 0f || !m_Pending.Remove(p))
                     continue;
                 gameObject.SendMessage(p.animEvent.method, p.animEvent.argument, SendMessageOptions.DontRequireReceiver);
+                if (m_HeldBools.Contains(p.animEvent.parameter))
+                    ArmEvents(p.animEvent.parameter);
             }
 
             gameObject.SendMessage("OnAnimatorMove", null, SendMessageOptions.DontRequireReceiver);

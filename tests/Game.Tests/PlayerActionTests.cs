@@ -222,6 +222,39 @@ public class PlayerActionTests : SceneTest
     }
 
     [Fact]
+    public void P13_EmptyPullThenPullReloadsRoundByRoundFireCancels()
+    {
+        FirstPersonCharacter player = Play();
+        RecoilSpring spring = player.GetComponentInChildren<RecoilSpring>();
+        Inv(player).AddAmmo(5, "Pistol");
+        for (int i = 0; i < 12; i++)
+        {
+            Press("Fire1");
+            StandIn.Run(0.25f);
+        }
+        Assert.Equal(0, player.GetMagCount());
+
+        // The first pull on an empty magazine only clicks; the second starts the reload.
+        Press("Fire1");
+        Assert.False(spring.bReloading);
+        Press("Fire1");
+        Assert.True(spring.bReloading);
+        // ReloadAddAmmo comes every 0.5 s while reloading, a round each (ReloadAmount 1).
+        StandIn.Run(1.2f);
+        Assert.Equal(2, player.GetMagCount());
+        Press("Fire1");
+        Assert.False(spring.bReloading);
+        Assert.Equal(2, player.GetMagCount());
+
+        // Reserve runs out: the reload ends with what there was.
+        Press("Reload");
+        StandIn.Run(3);
+        Assert.Equal(5, player.GetMagCount());
+        Assert.Equal(0, player.GetInventoryAmmo());
+        Assert.False(spring.bReloading);
+    }
+
+    [Fact]
     public void P16_InAndOutOfCarSeat()
     {
         FirstPersonCharacter player = Play();

@@ -19,6 +19,7 @@ public abstract class SceneTest : IDisposable
         Directory.CreateDirectory(DataPath);
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
         StandIn.Reset();
+        UnityEngine.Random.InitState(1);
         GameManager.firstLoad = true;
         GameManager.bGameOver = false;
         SaveManager.Instance = null;

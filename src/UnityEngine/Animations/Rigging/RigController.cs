@@ -59,7 +59,6 @@ namespace UnityEngine.Animations.Rigging
 				// Closes the gap by LerpSpeed*deltaTime each frame: 1 * 0.02 moves weight 0 to
 				// 0.02 toward 1.
 				Rigs[i].weight += (targetWeights[i] - Rigs[i].weight) *LerpSpeed*Time.deltaTime;
-				// This overwrites each frame any position SetIKTarget set.
 				IKTargets[i].position = TargetPos[i];
 			}
 		}
@@ -91,7 +90,7 @@ namespace UnityEngine.Animations.Rigging
 
 		public void SetIKTarget(int idx, Vector3 position)
 		{
-			IKTargets[idx].position = position;
+			TargetPos[idx] = position;
 		}
 
 		public void LockLeftFoot()
