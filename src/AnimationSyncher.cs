@@ -83,7 +83,7 @@ public class AnimationSyncher : MonoBehaviour
     private float Lerp()
     {
         // Only with LockToNavmesh is the lead position projected onto the navmesh.
-        if (LockToNavmesh) LeadPosition = GetProjectedPos(LeadPoint.position);
+        LeadPosition = LockToNavmesh ? GetProjectedPos(LeadPoint.position) : LeadPoint.position;
 
         float distance = Vector3.Distance(LeadPosition, FollowPoint.position);
         // Clamped to the remaining distance so one step never overshoots the lead position.

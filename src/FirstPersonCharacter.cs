@@ -1821,6 +1821,7 @@ public class FirstPersonCharacter : Character
     {
         bMoveDisabled = _val;
         targetedUseObject = null;
+        GameManager.ShowHintCrosshair(false);
         // Disabling control also forces a crouch; enabling tries to stand, which fails while
         // blocked overhead.
         SetCrouched(_val);

@@ -265,14 +265,31 @@ public class DestructionTests : SceneTest
         rock.transform.position = new Vector3(10, 2.5f, 0);
         StandIn.Run(1); // about 6 m/s
         Assert.Equal(1, touches);
+        touch.ExcludeTags = new[] { "Respawn" };
+        rock.tag = "Respawn";
+        rock.transform.position = new Vector3(10, 2.5f, 0);
+        StandIn.Run(1);
+        Assert.Equal(1, touches);
+        Shoot(new Vector3(10, 5, 0.4f), Vector3.down, 0); // any hit counts
+        Assert.Equal(2, touches);
 
-        GameObject zone = Box("Lava", p.transform.position + new Vector3(0, 0, 3), new Vector3(2, 2, 2));
+        foreach (Character owner in new Character[] { p, null }) // its own claw spares it
+        {
+            GameObject claw = Box("Claw", p.transform.position, Vector3.one);
+            claw.GetComponent<BoxCollider>().isTrigger = true;
+            StandIn.Set(claw.AddComponent<SimpleTrigger>(), "parent", owner);
+            StandIn.Step(2);
+            Object.Destroy(claw);
+        }
+        Assert.Equal(280, p.Health);
+
+        GameObject zone = Box("Lava", p.transform.position + new Vector3(0, 0, 3), new Vector3(2, 10, 2));
         zone.GetComponent<BoxCollider>().isTrigger = true;
         zone.AddComponent<DamageTrigger>().DamageOnEnter = 300;
         Input.SetAxis("MoveVertical", 1);
         StandIn.Run(1.5f);
         Input.SetAxis("MoveVertical", 0);
-        Assert.True(p.Health <= 0);
+        Assert.True(p.Health <= 0, p.Health + " at " + p.transform.position);
         Assert.True(GameManager.bGameOver);
     }
 
@@ -321,10 +338,11 @@ public class DestructionTests : SceneTest
         Box("Wall", new Vector3(1.5f, 0, 10), new Vector3(1, 10, 4)); // right of the second jet
         Fountain(new Vector3(0, 1, 0), puddle);
         Fountain(new Vector3(0, 1, 10), puddle);
+        StandIn.Set(Make("Drip", new Vector3(-5, 0.1f, 0), typeof(DecalSpawner)).GetComponent<DecalSpawner>(), "pr_Decal", puddle);
         StandIn.Run(1);
-        Effect left = Assert.Single(Object.FindObjectsOfType<Effect>());
-        Assert.Equal(0f, left.transform.position.y, 3);
-        Assert.True(left.transform.position.z < 5);
+        Effect[] left = Object.FindObjectsOfType<Effect>();
+        Assert.Equal(1 + 5, left.Length); // the floor jet's one, the drip's five
+        Assert.All(left, e => Assert.True(Mathf.Abs(e.transform.position.y) < 1e-4f && e.transform.position.z < 5));
         Assert.Empty(Object.FindObjectsOfType<Fountain>());
     }
 
@@ -358,5 +376,37 @@ public class DestructionTests : SceneTest
         Assert.Equal(-0.0025f, skin.sharedMesh.vertices[0].y, 5); // half way to 0.005 inside
         Assert.Equal(0f, skin.sharedMesh.vertices[2].y);
         Assert.Single(Object.FindObjectsOfType<SmartAudio>());
+    }
+
+    [Fact]
+    public void D8_ContainersPickBySurfaceAndEffectsGrowThenExpire()
+    {
+        GameObject sparks = new GameObject("Sparks");
+        sparks.transform.localScale = Vector3.one * 0.5f;
+        StandIn.Set(sparks.AddComponent<Effect>(), "fGrowSpeed", 5f);
+        sparks.AddComponent<Lifetime>().fLifetime = 1;
+        GameObject holder = new GameObject("Impacts");
+        MaterialImpactContainer dust = holder.AddComponent<MaterialImpactContainer>(); // any "Default" surface
+        dust.ImpactEffects = new[] { StandIn.MakePrefab(new GameObject("Dust")) };
+        MaterialImpactContainer metal = holder.AddComponent<MaterialImpactContainer>();
+        metal.ImpactMaterial = new PhysicMaterial("Metal");
+        metal.ImpactEffects = new[] { StandIn.MakePrefab(sparks) };
+        EffectsContainer effects = holder.AddComponent<EffectsContainer>();
+        StandIn.Set(effects, "EffectsByMaterial", new[] { dust, metal });
+
+        Collider pipe = Box("Pipe", new Vector3(0, 1, 0), Vector3.one).GetComponent<Collider>();
+        pipe.sharedMaterial = metal.ImpactMaterial;
+        Collider crate = Box("Crate", new Vector3(3, 1, 0), Vector3.one).GetComponent<Collider>();
+        foreach (Collider surface in new[] { pipe, crate })
+        {
+            Spawner.SpawnEffect(surface.material, effects, surface.transform.position, Quaternion.identity, surface.transform);
+        }
+        Transform spark = Assert.Single(pipe.GetComponentsInChildren<Transform>(), t => t.name == "Sparks(Clone)");
+        Assert.Single(crate.GetComponentsInChildren<Transform>(), t => t.name == "Dust(Clone)");
+
+        StandIn.Run(0.5f);
+        Assert.InRange(spark.localScale.x, 1f, 1.1f); // grown to full size, then stopped
+        StandIn.Run(0.6f);
+        Assert.False(spark);
     }
 }

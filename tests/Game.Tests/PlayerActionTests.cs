@@ -277,6 +277,7 @@ public class PlayerActionTests : SceneTest
         Assert.True(control.enabled);
         Assert.True(engine.isPlaying);
         Assert.Null(player.GetEquippedObject());
+        Assert.False(Crosshair);
         StandIn.Run(2);
         Assert.True(Vector3.Distance(player.transform.position, car.transform.position) < 0.1f);
 
