@@ -138,6 +138,7 @@ public static class MainScene
         medkit.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.2f, 0.3f);
         medkit.AddComponent<AudioSource>();
         medkit.AddComponent<Medkit>().Heal = 50;
+        medkit.GetComponent<Medkit>().pickupSound = AudioClip.Create("Pickup", 22050, 1, 44100, false);
         StandIn.Validate(medkit);
         return medkit;
     }

@@ -303,7 +303,7 @@ public class AmbientManager : MonoBehaviour
         // Nested areas are queued so leaving the inner one returns to the outer.
         if (currentArea)
         {
-            currentAreasQueue.Add(newArea);
+            currentAreasQueue.Add(currentArea);
         }
 
         currentArea = newArea;
@@ -316,8 +316,12 @@ public class AmbientManager : MonoBehaviour
 
         if (currentAreasQueue.Count > 0)
         {
-            EnterAmbientArea(currentAreasQueue[0]);
+            // Taken out of the queue first, as a queued area is not entered again; the left area
+            // that entering queues is dropped again.
+            AmbientArea nextArea = currentAreasQueue[0];
             currentAreasQueue.RemoveAt(0);
+            EnterAmbientArea(nextArea);
+            currentAreasQueue.Remove(leftArea);
             return;
         }
 

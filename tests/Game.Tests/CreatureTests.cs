@@ -31,8 +31,8 @@ public class CreatureTests : SceneTest
     }
 
     // A creature as its prefab holds it: agent, animator, the AI parts, a kinematic body, a ragdoll
-    // rig of hitboxes (torso root, head twice as hurtable), eye line, hand, grab point, voice and two
-    // event-driven legs; faction 1, walking at 1, culled when far. `setup` authors it further.
+    // rig of hitboxes (torso root, head twice as hurtable), eye line, hand, grab point and voice;
+    // faction 1, walking at 1, culled when far. `setup` authors it further before validation.
     static GameObject CreaturePrefab(Action<CAICharacter> setup = null)
     {
         GameObject go = new GameObject("Creature");
@@ -167,6 +167,7 @@ public class CreatureTests : SceneTest
         StandIn.Run(12);
         Assert.Equal(CAICharacter.AIMode.AGGRESSVE, c.Mode);
     }
+
     // A bullet of `damage` fired from `from` at `at`, as a gun fires its projectile prefab.
     static void Shoot(Vector3 from, Vector3 at, int damage)
     {
@@ -183,13 +184,15 @@ public class CreatureTests : SceneTest
     public void A6_ShotsInjureThenKillTheCreatureIntoARagdollWhoseNodeBecomesFood()
     {
         World();
-        CAICharacter c = Creature(Vector3.zero, x => StandIn.Set(x, "fPatroulRange", 0f));
+        GameObject wound = StandIn.MakePrefab(new GameObject("Wound"));
+        CAICharacter c = Creature(Vector3.zero, x => { StandIn.Set(x, "fPatroulRange", 0f); x.GetComponent<DamageManager>().pr_DamageEffects = new[] { wound }; });
         StandIn.Run(1);
         List<Character> faction = AIManager.getInstance().Factions[1];
         Assert.Equal(new Character[] { c }, faction);
 
         Shoot(new Vector3(0, 1, 5), new Vector3(0, 1, 0), 95);
         Assert.Equal(5, c.GetHealth());
+        Assert.True(c.GetComponent<Animator>().GetBool("Stun"));
         Assert.False(c.IsAlive());
         Assert.Contains(c, faction);
 
@@ -202,6 +205,7 @@ public class CreatureTests : SceneTest
         Assert.Equal("Root", ragdoll.name);
         Assert.NotNull(ragdoll.GetComponent<Rigidbody>());
         Assert.Same(ragdoll.GetComponent<Rigidbody>(), ragdoll.Find("Head").GetComponent<CharacterJoint>().connectedBody);
+        Assert.NotNull(ragdoll.Find("Head/Wound(Clone)"));
         Assert.Equal(NEEDS.HUNGER, c.GetNode().needType);
         Assert.Null(c.GetNode().character);
     }
@@ -344,6 +348,8 @@ public class CreatureTests : SceneTest
         Assert.Equal(0.5f, prey.GetComponent<NavMeshAgent>().radius);
     }
 
+    // The chase is dropped for the sound, and the prey jumping away (a checkpoint return) does not
+    // pull the creature back.
     [Fact]
     public void A4_DistractionEndsAChaseForGood()
     {

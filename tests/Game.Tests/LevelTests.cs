@@ -151,29 +151,40 @@ public class LevelTests : SceneTest
         Assert.Equal(top, elevator.transform.GetChild(0).position);
     }
 
-    [Fact]
-    public void L4_BreakerBoxesFireFirstReadyOnceAndAllReadyAtTheLast()
+    // A group of two breaker boxes under one object, each showing both progress lights.
+    static BreakerBoxGroup Breakers(Material red, Material green)
     {
-        Material red = new Material((Shader)null), green = new Material((Shader)null);
-        Renderer[] progress = { new GameObject("P0").AddComponent<MeshRenderer>(), new GameObject("P1").AddComponent<MeshRenderer>() };
         GameObject g = new GameObject("Group");
         g.SetActive(false);
         BreakerBoxGroup group = g.AddComponent<BreakerBoxGroup>();
         group.Group = new BreakerBox[2];
+        Renderer[] progress = new Renderer[2];
         for (int i = 0; i < 2; i++)
         {
-            BreakerBox box = group.Group[i] = new GameObject("Box" + i).AddComponent<BreakerBox>();
+            progress[i] = Make("Progress" + i, Vector3.zero, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
+            progress[i].transform.SetParent(g.transform);
+            BreakerBox box = group.Group[i] = Make("Box" + i, Vector3.zero, typeof(MeshRenderer), typeof(BreakerBox)).GetComponent<BreakerBox>();
+            box.transform.SetParent(g.transform);
             box.ParentGroup = group;
-            box.ReadyLight = new GameObject("Ready" + i).AddComponent<MeshRenderer>();
+            box.ReadyLight = box.GetComponent<MeshRenderer>();
             box.ProgressLights = progress;
             box.RedLightMaterial = red;
             box.GreenLightMaterial = green;
         }
+        return group;
+    }
+
+    [Fact]
+    public void L4_BreakerBoxesFireFirstReadyOnceAndAllReadyAtTheLast()
+    {
+        Material red = new Material((Shader)null), green = new Material((Shader)null);
+        BreakerBoxGroup group = Breakers(red, green);
+        Renderer[] progress = group.Group[0].ProgressLights;
         int any = 0, first = 0, all = 0;
         group.OnUseAny.AddPersistentListener(() => any++);
         group.OnFirstReady.AddPersistentListener(() => first++);
         group.OnAllReady.AddPersistentListener(() => all++);
-        g.SetActive(true);
+        group.gameObject.SetActive(true);
         Assert.Same(red, group.Group[0].ReadyLight.sharedMaterial);
         Assert.Same(red, progress[1].sharedMaterial);
 
@@ -187,6 +198,28 @@ public class LevelTests : SceneTest
         group.Group[1].Use((Character)null);
         Assert.Equal((2, 1, 1), (any, first, all));
         Assert.Same(green, progress[1].sharedMaterial);
+    }
+
+    [Fact]
+    public void L4_BreakerBoxGroupKeepsItsBoxesThroughSaveAndLoad()
+    {
+        LoadMain();
+        Material red = new Material((Shader)null), green = new Material((Shader)null);
+        GameObject prefab = StandIn.MakePrefab(Breakers(red, green).gameObject);
+        SaveManager.Instance.RegisteredPrefabs.Add(prefab.GetComponent<BreakerBoxGroup>());
+        StandIn.Validate(SaveManager.Instance.gameObject);
+        BreakerBoxGroup group = Object.Instantiate(prefab, new Vector3(20, 0, 0), Quaternion.identity).GetComponent<BreakerBoxGroup>();
+        group.Group[0].Use((Character)null);
+        Press(KeyCode.F5);
+        group.Group[1].Use((Character)null);
+        Press(KeyCode.F9);
+
+        group = Assert.Single(Object.FindObjectsOfType<BreakerBoxGroup>());
+        Assert.True(group.Group[0].Activated);
+        Assert.False(group.Group[1].Activated);
+        Assert.Same(green, group.Group[0].ReadyLight.sharedMaterial);
+        Assert.Same(red, group.Group[1].ReadyLight.sharedMaterial);
+        Assert.Same(red, group.Group[1].ProgressLights[1].sharedMaterial);
     }
 
     [Fact]
@@ -209,39 +242,71 @@ public class LevelTests : SceneTest
         Assert.Equal(0, cart.position.x, 1);
     }
 
-    [Fact]
-    public void L6_VerticalGateLiftsAfterTheDelayAndFallsWhenClosed()
+    // A gate on a floor, lifted against a lintel 2 units above it.
+    static VerticalGate Gate(Vector3 at, bool prefab = false)
     {
-        Make("Floor", new Vector3(0, -0.5f, 0), typeof(BoxCollider)).GetComponent<BoxCollider>().size = new Vector3(10, 1, 10);
-        Make("Lintel", new Vector3(0, 4.5f, 0), typeof(BoxCollider)).GetComponent<BoxCollider>().size = new Vector3(10, 1, 10);
-        GameObject gate = Make("Gate", new Vector3(0, 1, 0), typeof(Rigidbody), typeof(BoxCollider));
+        Make("Floor", at + new Vector3(0, -0.5f, 0), typeof(BoxCollider)).GetComponent<BoxCollider>().size = new Vector3(10, 1, 10);
+        Make("Lintel", at + new Vector3(0, 4.5f, 0), typeof(BoxCollider)).GetComponent<BoxCollider>().size = new Vector3(10, 1, 10);
+        GameObject gate = Make("Gate", Vector3.zero, typeof(Rigidbody), typeof(BoxCollider));
         gate.GetComponent<BoxCollider>().size = new Vector3(4, 2, 0.2f);
         VerticalGate vg = gate.AddComponent<VerticalGate>();
         vg.NavObstacle = gate.AddComponent<NavMeshObstacle>();
+        if (prefab)
+        {
+            SaveManager.Instance.RegisteredPrefabs.Add(StandIn.MakePrefab(gate).GetComponent<VerticalGate>());
+            StandIn.Validate(SaveManager.Instance.gameObject);
+            vg = Object.Instantiate(gate).GetComponent<VerticalGate>();
+        }
+        vg.transform.position = at + Vector3.up;
         StandIn.Run(0.5f);
+        return vg;
+    }
 
+    [Fact]
+    public void L6_VerticalGateLiftsAfterTheDelayAndFallsWhenClosed()
+    {
+        VerticalGate vg = Gate(Vector3.zero);
         vg.ToggleOpen();
         StandIn.Run(0.5f);
-        Assert.Equal(1, gate.transform.position.y, 1);
+        Assert.Equal(1, vg.transform.position.y, 1);
         Assert.True(vg.NavObstacle.enabled);
         StandIn.Run(0.5f);
-        Assert.Equal(3, gate.transform.position.y, 1);
+        Assert.Equal(3, vg.transform.position.y, 1);
         Assert.False(vg.NavObstacle.enabled);
 
         vg.ToggleOpen();
         Assert.True(vg.NavObstacle.enabled);
         StandIn.Run(1.5f);
-        Assert.Equal(1, gate.transform.position.y, 1);
+        Assert.Equal(1, vg.transform.position.y, 1);
     }
 
     [Fact]
-    public void L7_PCScreenTypesItsSequenceWithWaitClearAndTrigger()
+    public void L6_AnOpenGateIsSavedAndLoadedOpen()
+    {
+        LoadMain();
+        VerticalGate vg = Gate(new Vector3(20, 0, 0), true);
+        vg.SetOpenGate(true);
+        StandIn.Run(1);
+        Press(KeyCode.F5);
+        vg.SetOpenGate(false);
+        StandIn.Run(1.5f);
+        Press(KeyCode.F9);
+
+        vg = Assert.Single(Object.FindObjectsOfType<VerticalGate>());
+        Assert.True(vg.bOpen);
+        StandIn.Run(1.5f);
+        Assert.Equal(3, vg.transform.position.y, 1);
+        Assert.False(vg.NavObstacle.enabled);
+    }
+
+    [Fact]
+    public void L7_PCScreenTypesItsSequencesWithWaitClearTriggerAndSlowtype()
     {
         GameObject pc = new GameObject("PC");
         PCScreen screen = pc.AddComponent<PCScreen>();
         screen.text = pc.AddComponent<TMPro.TextMeshPro>();
         screen.SucessSequence = new[] { "one", "#wait2", "#clear", "two", "#trigger" };
-        screen.FailSequence = new[] { "denied" };
+        screen.FailSequence = new[] { "#slowtypeno" };
         int triggered = 0;
         screen.onTrigger.AddPersistentListener(() => triggered++);
         StandIn.Step();
@@ -260,7 +325,11 @@ public class LevelTests : SceneTest
         screen.SetActivated(false);
         screen.Use();
         StandIn.Step();
-        Assert.Equal("two\ndenied\n", screen.text.text);
+        Assert.Equal("two\nn", screen.text.text);
+        StandIn.Run(0.5f);
+        Assert.Equal("two\nno", screen.text.text);
+        StandIn.Run(0.4f);
+        Assert.Equal("two\nno\n", screen.text.text);
     }
 
     [Fact]
@@ -268,7 +337,6 @@ public class LevelTests : SceneTest
     {
         FirstPersonCharacter player = LoadMain();
         Medkit medkit = Object.FindObjectOfType<Medkit>();
-        medkit.pickupSound = AudioClip.Create("pickup", 4410, 1, 44100, false);
         medkit.Use(player);
         StandIn.Step();
         Assert.Equal(300, player.Health);

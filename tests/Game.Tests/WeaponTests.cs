@@ -521,15 +521,4 @@ public class WeaponTests : SceneTest
         Assert.Equal(0, inventory.UseAmmo(5, "Shells"));
         Assert.Equal(0, inventory.GetAmmoCount("Pistol"));
     }
-
-    [Fact]
-    public void Scratch_TimeShield()
-    {
-        GameObject bubble = Make("Bubble", new Vector3(0, 0, 3), typeof(BoxCollider));
-        bubble.GetComponent<BoxCollider>().size = new Vector3(4, 4, 2);
-        bubble.GetComponent<BoxCollider>().isTrigger = true;
-        bubble.AddComponent<TimeShield>();
-        UnityEngine.Object.Instantiate(Bullet(100, 0, Prefab("Mark")), Vector3.zero, Quaternion.identity);
-        for (int i = 0; i < 10; i++) { StandIn.Run(0.1f); Projectile p = UnityEngine.Object.FindObjectOfType<Projectile>(); System.Console.WriteLine(p ? p.transform.position + " " + p.getSpeed() : "none"); }
-    }
 }
