@@ -157,7 +157,7 @@ public static class MainScene
         animator.AddEvent("Reloading", 0.5f, "ReloadAddAmmo");
         animator.AddEvent("CycleGun", 0.3f, "Cycle");
         animator.AddEvent("Throw", 0.3f, "OnThrow");
-        animator.AddEvent("Speed", 0f, "Footstep");
+        animator.AddEvent("Speed", 0.4f, "Footstep");
 
         GameObject centerOfMass = Child(player, "CenterOfMass");
         centerOfMass.transform.localPosition = new Vector3(0, 1, 0);
