@@ -49,7 +49,8 @@ public class Explosion : MonoBehaviour
                 // Damage is iDamage / (distance * fDamageFallof). Example: 100 at 2 units with a
                 // falloff of 1 gives 50. At zero distance the division produces an overflowing
                 // value.
-                _damageable.TakeDamage(new ProjectileHit(_col.ClosestPoint(transform.position), _col.ClosestPoint(transform.position), _force, _force, (int)(iDamage / (_force.magnitude*fDamageFallof)), 0, fForce));
+                Vector3 _hitPoint = _col.ClosestPoint(transform.position);
+                _damageable.TakeDamage(new ProjectileHit(_hitPoint, _hitPoint, _force, _force, (int)(iDamage / (_force.magnitude*fDamageFallof)), 0, fForce));
 
                 // Damageable colliders get a hit and are not pushed here as well.
                 continue;

@@ -47,9 +47,6 @@ public class RecoilSpring : MonoBehaviour
 
     public Character parent;
 
-    Vector3 LastPosition;
-    Quaternion LastRotation;
-
     float ShootModifierTarget;
     float ShootModifierSmooth;
     float SmoothModifierDistance;
@@ -65,9 +62,6 @@ public class RecoilSpring : MonoBehaviour
         }
         stdFoV = cam.fieldOfView;
         targetFoV = stdFoV;
-
-        LastPosition = transform.localPosition;
-        LastRotation = transform.localRotation;
     }
 
     // Update is called once per frame
@@ -102,9 +96,6 @@ public class RecoilSpring : MonoBehaviour
             // FoV step is capped at the remaining gap so it never overshoots targetFoV.
             cam.fieldOfView += Mathf.Clamp((targetFoV - cam.fieldOfView) * Time.deltaTime * zoomSpeed, -distFoV, distFoV);
         }
-
-        LastPosition = transform.localPosition;
-        LastRotation = transform.localRotation;
 
         SmoothModifierDistance = ShootModifierTarget - ShootModifierSmooth;
         // Animator is only updated while the smoothed value is more than 0.01 from its target.
