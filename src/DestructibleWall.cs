@@ -36,9 +36,7 @@ public class DestructibleWall : MonoBehaviour, IDamageable<int>
         // Did we have a previous Wall here?
         foreach (var seg in Segments)
         {
-            // The comparisons are strict and use the whole wall width and height, not the
-            // segment's own size.
-            if (x > seg.PivotX && x < seg.PivotX + width && y > seg.PivotY && y < seg.PivotY + height)
+            if (x >= seg.PivotX && x < seg.PivotX + seg.Width && y >= seg.PivotY && y < seg.PivotY + seg.Height)
             {
                 return true;
             }
@@ -85,59 +83,25 @@ public class DestructibleWall : MonoBehaviour, IDamageable<int>
             }
         }
 
-        int pivotX = 0;
-        int pivotY = 0;
-        int newWidth = width;
-        int newHeigth = height;
-
-        int maxWidth = 0;
-
-        bool firstEntry = true;
-
-        // The loops run one past width and height so that the edge cells count as blocked and
-        // close off the last run.
-        for (int y = 0; y<height+1; y++)
+        // One segment for each run of intact cells in a row. The loop runs one past width so that
+        // the edge cell counts as blocked and closes off the last run.
+        for (int y = 0; y < height; y++)
         {
-            for (int x = 0; x< newWidth+1; x++)
+            int pivotX = -1;
+            for (int x = 0; x < width + 1; x++)
             {
-                print("Try x=" + x + " y=" + y);
-               if ( Blocked(x, y))
+                if (!Blocked(x, y))
                 {
-                    print("Blocked at  x=" + x + " y=" + y);
-                    // Steps back to the last free cell. Because the loop then increments, the same
-                    // x is tried again on the next pass.
-                    x = x - 1;
-                    if (x > maxWidth)
+                    if (pivotX < 0)
                     {
-                        maxWidth = x;
+                        pivotX = x;
                     }
-                    if (firstEntry)
-                    {
-                        // The first block in a row fixes the run width. A later block closes the
-                        // rectangle at the row above.
-                        newWidth = x;
-                        firstEntry = false;
-                    }
-                    else
-                    {
-                        newHeigth = y - 1;
-                        AddSegment(pivotX,pivotY,newWidth+1, newHeigth + 1);
-
-                        pivotY += newHeigth;
-                        if (pivotY > height)
-                        {
-                            pivotY = 0;
-                            pivotX = maxWidth; 
-                        }
-               
-
-                        firstEntry = true;
-                    }
-                    
-
-
                 }
-
+                else if (pivotX >= 0)
+                {
+                    AddSegment(pivotX, y, x - pivotX, 1);
+                    pivotX = -1;
+                }
             }
         }
 

@@ -135,12 +135,22 @@ public class DestructionTests : SceneTest
         go.SetActive(true);
         StandIn.Step();
 
-        Vector3 cell = new Vector3(0.5f, 0.5f, -1); // cell (2, 2)
-        Assert.True(Physics.Raycast(cell, Vector3.forward, 2));
-        Shoot(cell, Vector3.forward, 10);
+        Shoot(new Vector3(0.5f, 0.5f, -1), Vector3.forward, 10); // cell (2, 2)
         StandIn.Step();
-        Assert.False(Physics.Raycast(cell, Vector3.forward, 2));
-        Assert.True(Physics.Raycast(new Vector3(0.1f, 0.1f, -1), Vector3.forward, 2));
+        Shoot(new Vector3(0.1f, 0.7f, -1), Vector3.forward, 10); // cell (0, 3)
+        StandIn.Step();
+        for (int x = 0; x < 5; x++)
+        {
+            for (int y = 0; y < 5; y++)
+            {
+                bool intact = !(x == 2 && y == 2) && !(x == 0 && y == 3);
+                Vector3 cell = new Vector3(x * 0.2f + 0.1f, y * 0.2f + 0.1f, -1);
+                Assert.True(intact == Physics.Raycast(cell, Vector3.forward, 2), "cell " + x + ", " + y);
+            }
+        }
+        // Each intact cell under one segment only, none past the wall's edge.
+        Assert.Equal(23, go.GetComponentsInChildren<DestructibleWallSegment>().Sum(s => s.Width * s.Height));
+        Assert.False(Physics.Raycast(new Vector3(0.5f, 1.1f, -1), Vector3.forward, 2));
     }
 
     [Fact]
