@@ -32,9 +32,9 @@ public class SpawnPoint : SaveableObjectSerializeAll
         {
             yield return new WaitForSeconds(fDelay);
         }
-        // Adds a random change in [max(-iSpawns, -iSpawnsJitter), iSpawnsJitter); the upper bound
-        // is exclusive. With iSpawns 5 and jitter 2, 3 to 6 are spawned.
-        iSpawns += UnityEngine.Random.Range(Mathf.Clamp(-iSpawnsJitter, -iSpawns, iSpawnsJitter), iSpawnsJitter);
+        // Adds a random change in [max(-iSpawns, -iSpawnsJitter), iSpawnsJitter]. With iSpawns 5 and
+        // jitter 2, 3 to 7 are spawned.
+        iSpawns += UnityEngine.Random.Range(Mathf.Clamp(-iSpawnsJitter, -iSpawns, iSpawnsJitter), iSpawnsJitter + 1);
 
         while (iSpawns > 0)
         {

@@ -304,22 +304,33 @@ public class CreatureTests : SceneTest
     {
         World();
         AINode post = AINode.SpawnNew(new Vector3(0, 0, 20), NEEDS.EXPLORE, 0.5f);
-        SpawnPoint spawn = Make("SpawnPoint", Vector3.zero, typeof(SpawnPoint)).GetComponent<SpawnPoint>();
-        StandIn.Set(spawn, "iSpawns", 5);
-        StandIn.Set(spawn, "iSpawnsJitter", 2);
-        StandIn.Set(spawn, "fSpawnrate_waitTime", 0.2f);
-        StandIn.Set(spawn, "rPatroulTarget", post);
-        StandIn.Set(spawn, "bRunOnSpawn", true);
-        spawn.SpawnableObjects = new[] { CreaturePrefab() };
-
-        StandIn.Run(3);
-        CAICharacter[] spawned = UnityEngine.Object.FindObjectsOfType<CAICharacter>();
-        Assert.InRange(spawned.Length, 3, 6);
-        foreach (CAICharacter c in spawned)
+        GameObject creature = CreaturePrefab();
+        HashSet<int> counts = new HashSet<int>();
+        for (int seed = 1; seed <= 20; seed++)
         {
-            Assert.InRange(Flat(c.GetComponent<NavMeshAgent>().destination, post.transform.position), 0, 0.01f);
-            Assert.Equal(3.5f, c.GetComponent<NavMeshAgent>().speed);
+            UnityEngine.Random.InitState(seed);
+            SpawnPoint spawn = Make("SpawnPoint", Vector3.zero, typeof(SpawnPoint)).GetComponent<SpawnPoint>();
+            StandIn.Set(spawn, "iSpawns", 5);
+            StandIn.Set(spawn, "iSpawnsJitter", 2);
+            StandIn.Set(spawn, "fSpawnrate_waitTime", 0.2f);
+            StandIn.Set(spawn, "rPatroulTarget", post);
+            StandIn.Set(spawn, "bRunOnSpawn", true);
+            spawn.SpawnableObjects = new[] { creature };
+
+            StandIn.Run(3);
+            CAICharacter[] spawned = UnityEngine.Object.FindObjectsOfType<CAICharacter>();
+            counts.Add(spawned.Length);
+            foreach (CAICharacter c in spawned)
+            {
+                Assert.InRange(Flat(c.GetComponent<NavMeshAgent>().destination, post.transform.position), 0, 0.01f);
+                Assert.Equal(3.5f, c.GetComponent<NavMeshAgent>().speed);
+                UnityEngine.Object.Destroy(c.gameObject);
+            }
+            UnityEngine.Object.Destroy(spawn.gameObject);
+            StandIn.Step();
         }
+        Assert.Equal(3, counts.Min());
+        Assert.Equal(7, counts.Max());
 
         DecoSpawner deco = Make("Deco", Vector3.zero, typeof(DecoSpawner)).GetComponent<DecoSpawner>();
         StandIn.Set(deco, "SpawnableObjects", new List<GameObject> { StandIn.MakePrefab(new GameObject("Rock")) });
