@@ -54,10 +54,11 @@ public static class MainScene
         gm.ref_MainMenuCamera = menuCamera.GetComponent<Camera>();
         StandIn.Set(gm, "StartEquips", new PickUpable[] { Object.Instantiate(pr_Gun, new Vector3(3, 0.2f, 0), Quaternion.identity).GetComponent<Gun>() });
         StandIn.Set(gm, "CurrentCheckpoint", checkpoint.transform);
-        gm.ProjectileLayerMask = ~(1 << 2);
-        gm.MeleeLayerMask = ~(1 << 2);
+        // The hit masks leave out the ignore-raycast and AI-node layers.
+        gm.ProjectileLayerMask = ~(1 << 2) & ~AIUtil.AINodesLayerMask;
+        gm.MeleeLayerMask = ~(1 << 2) & ~AIUtil.AINodesLayerMask;
         gm.EnvironmentOnlyLayerMask = 1;
-        gm.UsableLayerMask = ~(1 << 2);
+        gm.UsableLayerMask = ~(1 << 2) & ~AIUtil.AINodesLayerMask;
         gm.SightMask = 1 | AIUtil.AINodesLayerMask;
         gm.AINodesMask = AIUtil.AINodesLayerMask;
         gm.TerrainTextureMaterials = new MatAudioPicker.MATERIAL[] { MatAudioPicker.MATERIAL.DEFAULT };

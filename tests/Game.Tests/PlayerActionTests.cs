@@ -55,18 +55,20 @@ public class PlayerActionTests : SceneTest
     {
         FirstPersonCharacter player = Play();
         int used = 0;
-        Ahead(player, "Lever", 1.8f, Vector3.one * 0.3f).AddComponent<UsableObject>().onUse.AddListener(() => used++);
+        Ahead(player, "Lever", 1.6f, Vector3.one * 0.3f).AddComponent<UsableObject>().onUse.AddListener(() => used++);
         StandIn.Step();
         Assert.True(Crosshair);
 
-        // Targeted before, then a wall comes between: it is neither shown nor used.
-        GameObject wall = Ahead(player, "Wall", 1.2f, new Vector3(2, 2, 0.1f));
-        StandIn.Step();
-        Press("Use");
-        Assert.False(Crosshair);
-        Assert.Equal(0, used);
-
-        Object.Destroy(wall);
+        // Targeted before, then a wall comes between, close or far: it is neither shown nor used.
+        foreach (float distance in new[] { 0.8f, 1.2f })
+        {
+            GameObject wall = Ahead(player, "Wall", distance, new Vector3(2, 2, 0.1f));
+            StandIn.Step();
+            Press("Use");
+            Assert.False(Crosshair);
+            Assert.Equal(0, used);
+            Object.Destroy(wall);
+        }
         StandIn.Step(2);
         Input.PressButton("Use");
         StandIn.Step();

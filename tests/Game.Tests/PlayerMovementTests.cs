@@ -188,7 +188,13 @@ public class PlayerMovementTests : SceneTest
         Assert.Equal(300, p.Health); // the drop at spawn does not hurt
         Slider bar = GameManager.getInstance().rCanvasManager.transform.Find("Healthbar").GetComponent<Slider>();
 
-        p.TakeDamage(20);
+        // A shot passes the player's AI-node sphere and hits the body.
+        GameObject bullet = new GameObject("Bullet");
+        StandIn.Set(bullet.AddComponent<Projectile>(), "Speed", 100f);
+        StandIn.Set(bullet.GetComponent<Projectile>(), "Gravity", 0f);
+        StandIn.Set(bullet.GetComponent<Projectile>(), "damage", 20);
+        Object.Instantiate(StandIn.MakePrefab(bullet), p.transform.position + new Vector3(0, 1, 5), Quaternion.LookRotation(Vector3.back));
+        StandIn.Run(0.5f);
         Assert.Equal(280, p.Health);
         Assert.Equal(280f / 300f, bar.value, 3);
         Press("Use"); // the scene's Medkit (Heal 50) lies 1.5 ahead
