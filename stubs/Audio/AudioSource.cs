@@ -18,7 +18,6 @@ namespace UnityEngine
         [NonSerialized] private bool m_Playing;
         [NonSerialized] private float m_Time;
         [NonSerialized] private int m_PlayFrame = -1;
-        [NonSerialized] private int m_LastUpdateFrame = int.MinValue;
 
         // Kept between 0 and 1, as Unity does.
         public float volume
@@ -52,21 +51,17 @@ namespace UnityEngine
             m_Time = 0f;
         }
 
+        // Disabling stops the clip; Play On Awake plays each time the source becomes enabled and
+        // active, before any script's Start.
+        internal override void EngineEnable(bool live)
+        {
+            if (!live) Stop();
+            else if (playOnAwake) Play();
+        }
+
         // Called once a frame while enabled and active: advances the clip at |pitch| in scaled time.
         internal override void EngineUpdate()
         {
-            bool justEnabled = m_LastUpdateFrame != Time.frameCount - 1;
-            bool firstUpdate = m_LastUpdateFrame == int.MinValue;
-            m_LastUpdateFrame = Time.frameCount;
-
-            if (justEnabled)
-            {
-                // Disabling stopped whatever played before; a Play since the re-enable stands.
-                if (!firstUpdate && m_PlayFrame < Time.frameCount) m_Playing = false;
-                // Play On Awake plays each time the source is enabled.
-                if (playOnAwake && !m_Playing) Play();
-            }
-
             // The frame Play was called in does not count toward the clip.
             if (!m_Playing || m_PlayFrame == Time.frameCount || AudioListener.pause) return;
             float length = clip != null ? clip.length : 0f;

@@ -52,5 +52,8 @@ namespace UnityEngine
         }
 
         public bool isActiveAndEnabled => m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy;
+
+        // Called on an engine part (not a script) as it becomes enabled and active, or stops being so.
+        internal virtual void EngineEnable(bool live) { }
     }
 }

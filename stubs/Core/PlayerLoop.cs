@@ -30,6 +30,7 @@ namespace UnityEngine
             {
                 b.m_Live = live;
                 if (mb != null) Messages.Send(mb, live ? "OnEnable" : "OnDisable");
+                else b.EngineEnable(live);
             }
             if (!active && mb != null) Coroutine.StopAll(mb);
         }

@@ -29,6 +29,12 @@ namespace UnityEngine
             return ShapeMath.BoxBounds(c, u0, u1, u2, h);
         }
 
+        internal override Vector3 OwnExtents()
+        {
+            GetBox(out _, out _, out _, out _, out Vector3 h);
+            return h;
+        }
+
         internal override Vector3 GetClosestPoint(Vector3 position)
         {
             GetBox(out Vector3 c, out Vector3 u0, out Vector3 u1, out Vector3 u2, out Vector3 h);

@@ -25,6 +25,12 @@ namespace UnityEngine
             return ShapeMath.CapsuleBounds(p0, p1, r);
         }
 
+        internal override Vector3 OwnExtents()
+        {
+            GetCapsule(out Vector3 p0, out Vector3 p1, out float r);
+            return new Vector3(r, r + Vector3.Distance(p0, p1) * 0.5f, r);
+        }
+
         internal override Vector3 GetClosestPoint(Vector3 position)
         {
             GetCapsule(out Vector3 p0, out Vector3 p1, out float r);

@@ -51,6 +51,9 @@ namespace UnityEngine
         // Shape hooks; the base collider is a point at its transform.
         internal virtual Bounds GetWorldBounds() => new Bounds(transform.position, Vector3.zero);
 
+        // Half the collider's own size (scaled, however it is turned).
+        internal virtual Vector3 OwnExtents() => Vector3.zero;
+
         internal virtual Vector3 GetClosestPoint(Vector3 position) => GetWorldBounds().ClosestPoint(position);
 
         // Sweeps a sphere of `radius` (0 for a ray) from `origin` along the unit `direction`: distance travelled

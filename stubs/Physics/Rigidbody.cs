@@ -123,12 +123,16 @@ namespace UnityEngine
             return b.HasValue ? b.Value.center : transform.position;
         }
 
-        // A single inertia value taken from the colliders' box (a unit cube gives mass / 6).
+        // A single inertia value taken from the colliders' own sizes and their distances from their
+        // middle, which turning the body does not change (a unit cube gives mass / 6).
         private float Inertia()
         {
-            Bounds? b = ColliderBounds();
-            Vector3 e = b.HasValue ? b.Value.extents : Vector3.one * 0.5f;
-            return Math.Max(m_Mass * e.sqrMagnitude * 2f / 9f, 1e-6f);
+            List<Collider> own = OwnColliders();
+            Vector3 mid = Vector3.zero;
+            foreach (Collider c in own) mid += c.bounds.center / own.Count;
+            float reach = own.Count > 0 ? 0f : Vector3.one.magnitude * 0.5f;
+            foreach (Collider c in own) reach = Math.Max(reach, Vector3.Distance(c.bounds.center, mid) + c.OwnExtents().magnitude);
+            return Math.Max(m_Mass * reach * reach * 2f / 9f, 1e-6f);
         }
 
         internal bool IsDynamic => !m_IsKinematic;

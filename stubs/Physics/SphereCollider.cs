@@ -24,6 +24,12 @@ namespace UnityEngine
             return new Bounds(c, Vector3.one * (2f * r));
         }
 
+        internal override Vector3 OwnExtents()
+        {
+            GetSphere(out _, out float r);
+            return Vector3.one * r;
+        }
+
         internal override Vector3 GetClosestPoint(Vector3 position)
         {
             GetSphere(out Vector3 c, out float r);

@@ -461,11 +461,18 @@ public class LevelTests : SceneTest
         a.AreaAmbientColor = Color.red;
         b.AreaAmbientColor = Color.green;
         a.AmbientFadeSpeed = b.AmbientFadeSpeed = 25;
+        // The outer area's sound, as the scene holds it: play on awake and looping.
+        a.gameObject.SetActive(false);
+        AudioSource music = Sound(a.gameObject);
+        music.loop = true;
+        a.gameObject.SetActive(true);
         StandIn.Step();
+        Assert.False(music.isPlaying);
 
         player.transform.position = new Vector3(17, 0, 20);
         StandIn.Run(0.5f);
         Near(Color.red, RenderSettings.ambientLight);
+        Assert.True(music.isPlaying);
         player.transform.position = new Vector3(20, 0, 20);
         StandIn.Run(0.5f);
         Near(Color.green, RenderSettings.ambientLight);

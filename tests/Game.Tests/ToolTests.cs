@@ -41,14 +41,14 @@ public class ToolTests : SceneTest
         StandIn.Step(3);
         Assert.True(rb.angularVelocity.y > 0);
         StandIn.Run(1.1f);
-        Assert.True(Mathf.Abs(rb.angularVelocity.y) < 1e-3f);
+        Assert.Equal(0, rb.angularVelocity.y, 5); // the brake leaves no spin
         Press(KeyCode.Space);
         StandIn.Step(2);
         float spin = rb.angularVelocity.y;
         Assert.True(spin > 0.1f);
         Press(KeyCode.LeftControl);
         StandIn.Step(2);
-        Assert.True(rb.angularVelocity.y < 0.01f);
+        Assert.InRange(rb.angularVelocity.y, -1e-3f, 1e-3f); // what drag took in between
     }
 
     [Fact]
