@@ -39,8 +39,9 @@ public class CharacterMotor : MonoBehaviour {
 
    void Update(){
         //debug jump
-        if(grounded &&Input.GetButtonDown("Jump")){
+        if(grounded && !jumping &&Input.GetButtonDown("Jump")){
             Velocity+=Vector3.up*JumpForce;
+            jumping = true;
         }
    }
 

@@ -126,6 +126,7 @@ public class HitboxCopier : MonoBehaviour
                     TooBC.radius = BC.radius * Scale.x;
                     TooBC.center = Vector3.Scale(BC.center, Scale);
                     TooBC.height = BC.height * Scale.x;
+                    TooBC.direction = BC.direction;
 
                 }
                 if (ToColliders[i] is SphereCollider)

@@ -51,7 +51,7 @@ public class RaptorController : MonoBehaviour
             return;
         }
         agent.velocity = rAnimator.velocity;
-       transform.Rotate(transform.up, rAnimator.angularVelocity.y);
+       transform.Rotate(transform.up, rAnimator.angularVelocity.y * Mathf.Rad2Deg * Time.deltaTime);
     }
     #endregion
 

@@ -91,7 +91,7 @@ public class RootMotionTester : MonoBehaviour
         }
         agent.velocity = rAnimator.velocity;
         // RotateScale scales the animated turn, e.g. 0.5 turns half as far as the animation.
-        transform.Rotate(transform.up, rAnimator.angularVelocity.y * RotateScale);
+        transform.Rotate(transform.up, rAnimator.angularVelocity.y * Mathf.Rad2Deg * Time.deltaTime * RotateScale);
     }
     #endregion
 

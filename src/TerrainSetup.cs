@@ -42,8 +42,7 @@ public class TerrainSetup : MonoBehaviour
     private void Read()
     {
         TreePrototypes = terrain.terrainData.treePrototypes;
-        // Detail prototypes are appended to Trees too, so a later Setup turns them into tree
-        // prototypes as well.
+        // Detail prototypes go to their own list, DetailObjects.
         Trees.Clear();
         for (int i = 0; i < TreePrototypes.Length; i++)
         {
@@ -52,9 +51,10 @@ public class TerrainSetup : MonoBehaviour
 
         DetailPrototype[] detailProtoTypes = terrain.terrainData.detailPrototypes;
         print(detailProtoTypes.Length);
+        DetailObjects.Clear();
         for (int i = 0; i < detailProtoTypes.Length; i++)
         {
-            Trees.Add(detailProtoTypes[i].prototype);
+            DetailObjects.Add(detailProtoTypes[i].prototype);
         }
 
         SplatPrototype [] splatProtoTypes = terrain.terrainData.splatPrototypes;

@@ -48,13 +48,13 @@ public class TreeOptimizer : MonoBehaviour
 			var newTree = GameObject.Instantiate(
 				terrain.terrainData.treePrototypes[instance.prototypeIndex].prefab,
 				transform.TransformPoint(Vector3.Scale(instance.position, terrain.terrainData.size)),
-				Quaternion.Euler(transform.TransformDirection(0, instance.rotation, 0)),
+				Quaternion.Euler(transform.TransformDirection(0, instance.rotation * Mathf.Rad2Deg, 0)),
 				extractedTreeParent);
 			newTree.transform.localScale = new Vector3(instance.widthScale, instance.heightScale, instance.widthScale);
 			// Maps the local position onto the grid. On a 10x10 grid over 1000 units, x=250 gives
-			// cell 2. A tree at the far edge (x = size) gives index 10 and would overflow.
+			// cell 2. A tree at the far edge (x = size) gives index 10 and goes in the last cell.
 			var gridpos = Vector2Int.FloorToInt(new Vector2(newTree.transform.localPosition.x * GridSize.x / terrain.terrainData.size.x, newTree.transform.localPosition.z * GridSize.y / terrain.terrainData.size.z));
-			cells[gridpos.x, gridpos.y].Add(newTree);
+			cells[Mathf.Min(gridpos.x, GridSize.x - 1), Mathf.Min(gridpos.y, GridSize.y - 1)].Add(newTree);
 		}
 		// Empty cells are skipped, so no empty LOD groups are created.
 		foreach (var cell in cells)

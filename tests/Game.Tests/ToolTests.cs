@@ -112,6 +112,10 @@ public class ToolTests : SceneTest
         Input.SetAxis("Mouse X", 30);
         StandIn.Step(2);
         Assert.True(go.transform.eulerAngles.y >= 30, go.transform.eulerAngles.ToString());
+        float y = go.transform.position.y;
+        Press("Jump");
+        StandIn.Run(0.5f);
+        Assert.InRange(go.transform.position.y - y, 1.8f, 2); // one JumpForce, not two
     }
 
     [Fact]
@@ -179,13 +183,13 @@ public class ToolTests : SceneTest
         Assert.InRange(anim.GetFloat("Vel"), 0.6f, 0.67f);
         Assert.InRange(anim.GetFloat("TurnAngle"), -0.67f, -0.6f);
         anim.velocity = new Vector3(0, 0, 3);
-        anim.angularVelocity = new Vector3(0, 10, 0);
+        anim.angularVelocity = new Vector3(0, Mathf.PI, 0); // 180 degrees a second
         StandIn.Step();
         Assert.Equal(new Vector3(0, 0, 3), go.GetComponent<NavMeshAgent>().velocity);
-        Assert.Equal(10, go.transform.eulerAngles.y, 2);
+        Assert.Equal(3, go.transform.eulerAngles.y, 2);
         Input.PressKey(KeyCode.Return);
         StandIn.Step();
-        Assert.Equal(10, go.transform.eulerAngles.y, 2);
+        Assert.Equal(3, go.transform.eulerAngles.y, 2);
     }
 
     [Fact]
@@ -200,10 +204,10 @@ public class ToolTests : SceneTest
         go.GetComponent<RootMotionTester>().PlayerControl = true;
         Input.SetAxis("MoveVertical", 1);
         Quaternion before = go.transform.rotation;
-        anim.angularVelocity = new Vector3(0, 10, 0);
+        anim.angularVelocity = new Vector3(0, Mathf.PI, 0);
         StandIn.Step();
         Assert.Equal(2, anim.GetFloat("Speed"));
-        Assert.Equal(5, Quaternion.Angle(before, go.transform.rotation), 2);
+        Assert.Equal(1.5f, Quaternion.Angle(before, go.transform.rotation), 2);
     }
 
     [Fact]
@@ -313,6 +317,11 @@ public class ToolTests : SceneTest
         rc.SetFree(0);
         StandIn.Step();
         Near(footBone.position, footTarget.position);
+        rc.SetFree(0);
+        footBone.position += Vector3.forward;
+        rc.LockLeftFoot();
+        StandIn.Step();
+        Near(footBone.position, footTarget.position);
     }
 
     // ---------- T3 editor tools ----------
@@ -329,8 +338,10 @@ public class ToolTests : SceneTest
         head.GetComponent<SphereCollider>().radius = 0.1f;
         head.GetComponent<DamageableJoint>().parentJoint = hips.GetComponent<DamageableJoint>();
         head.GetComponent<DamageableJoint>().fmass = 4;
+        Child(hips, "Arm", Vector3.right, typeof(CapsuleCollider)).GetComponent<CapsuleCollider>().direction = 0;
         Transform dst = Make("TargetRig", new Vector3(5, 0, 0), typeof(DamageManager), typeof(Character)).transform;
         Transform dHead = Child(Child(dst, "Hips", Vector3.up * 2), "Head", Vector3.up * 2);
+        Child(dHead.parent, "Arm", Vector3.right);
         HitboxCopier copier = Make("Copier", Vector3.zero, typeof(HitboxCopier)).GetComponent<HitboxCopier>();
         copier.Source = src;
         copier.CopyTo = dst;
@@ -338,6 +349,7 @@ public class ToolTests : SceneTest
 
         copier.CopyHitbox();
         Transform dHips = dHead.parent;
+        Assert.Equal(0, dHips.Find("Arm").GetComponent<CapsuleCollider>().direction);
         Near(new Vector3(0.8f, 0.4f, 0.4f), dHips.GetComponent<BoxCollider>().size);
         Assert.Equal(0.2f, dHead.GetComponent<SphereCollider>().radius, 4);
         Assert.Equal(10, dHips.GetComponent<Rigidbody>().mass);
@@ -386,7 +398,7 @@ public class ToolTests : SceneTest
         StandIn.Set(setup, "bRead", false);
         go.SetActive(false);
         go.SetActive(true);
-        Assert.Equal(new[] { tree, grass }, target.terrainData.treePrototypes.Select(p => p.prefab));
+        Assert.Equal(new[] { tree }, target.terrainData.treePrototypes.Select(p => p.prefab)); // grass is a detail
         Assert.Same(rock, target.terrainData.splatPrototypes[0].texture);
         Assert.Equal(new Vector2(5, 5), target.terrainData.splatPrototypes[0].tileSize);
     }
@@ -409,9 +421,9 @@ public class ToolTests : SceneTest
             treePrototypes = new[] { new TreePrototype { prefab = pine } },
             treeInstances = new[]
             {
-                new TreeInstance { position = new Vector3(0.05f, 0, 0.05f), widthScale = 1, heightScale = 2 },
+                new TreeInstance { position = new Vector3(0.05f, 0, 0.05f), widthScale = 1, heightScale = 2, rotation = Mathf.PI / 2 },
                 new TreeInstance { position = new Vector3(0.08f, 0, 0.02f), widthScale = 1, heightScale = 1 },
-                new TreeInstance { position = new Vector3(0.95f, 0, 0.5f), widthScale = 1, heightScale = 1 }
+                new TreeInstance { position = new Vector3(1, 0, 0.5f), widthScale = 1, heightScale = 1 }
             }
         };
         TreeOptimizer optimizer = land.GetComponent<TreeOptimizer>();
@@ -425,6 +437,7 @@ public class ToolTests : SceneTest
         Transform tall = first.transform.GetChild(0);
         Near(new Vector3(105, 0, 5), tall.position);
         Assert.Equal(2, tall.localScale.y);
+        Assert.Equal(90, tall.eulerAngles.y, 2); // rotation is in radians
         Renderer[] lod0 = first.GetLODs()[0].renderers;
         Assert.Equal(2, lod0.Length);
         Assert.Same(tall, lod0[0].transform.parent);

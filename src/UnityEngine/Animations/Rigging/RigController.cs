@@ -96,24 +96,24 @@ namespace UnityEngine.Animations.Rigging
 		public void LockLeftFoot()
 		{
 			targetWeights[0] = 1f;
-			FindFootIKTargt(0);
+			if (FindFootIKTargt(0)) TargetPos[0] = Feet[0].position;
 		}
 
 		public void LockRightFoot()
 		{
-			FindFootIKTargt(1);
+			if (FindFootIKTargt(1)) TargetPos[1] = Feet[1].position;
 			targetWeights[1] = 1f;
 		}
 
 		public void LockLeftArm()
 		{
-			FindFootIKTargt(2);
+			if (FindFootIKTargt(2)) TargetPos[2] = Feet[2].position;
 			targetWeights[2] = 1f;
 		}
 
 		public void LockRightArm()
 		{
-			FindFootIKTargt(3);
+			if (FindFootIKTargt(3)) TargetPos[3] = Feet[3].position;
 			targetWeights[3] = 1f;
 		}
 
