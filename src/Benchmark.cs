@@ -54,6 +54,7 @@ public class Benchmark : MonoBehaviour
     {
         yield return new WaitForSeconds(time);
         print(framesCounter + "Avg: " + (framesCounter / time));
+        if (BenchmarkActive) GameManager.getInstance().rPlayer.rbody.detectCollisions = true;
         BenchmarkActive = false;
     }
     private void OnGUI()
