@@ -31,7 +31,7 @@ public class BluntObject : MonoBehaviour
         if (velocity < minSpeed)
             return;
 
-        // A damageable touched at several contacts is damaged once per contact.
+        // A damageable touched at several contacts is damaged once, at the first.
         for (int i = 0; i < collision.contactCount; i++)
         {
             IDamageable<int> dmg = collision.GetContact(i).otherCollider.GetComponent<IDamageable<int>>();
@@ -39,6 +39,7 @@ public class BluntObject : MonoBehaviour
             {
                 // E.g. 0.5 units per step with Force 20 passes force 10.
                 dmg.TakeDamage(Damage, (int)(velocity * Force));
+                break;
             }
         }
     }

@@ -56,7 +56,8 @@ public class DestructibleWall : MonoBehaviour, IDamageable<int>
             }
         }
 
-        for (int i = 0; i < transform.childCount; i++)
+        // Backwards, as each removal shifts the later children down.
+        for (int i = transform.childCount - 1; i >= 0; i--)
         {
             DestroyImmediate(transform.GetChild(i).gameObject);
         }

@@ -11,19 +11,17 @@ public class EffectsContainer : MonoBehaviour
 
     public GameObject getEffect(PhysicMaterial _surface)
     {
-        // Random.value can reach 1.0, which would index one past the end of the array.
-        float rand = Random.value;
         for (int i = 0; i < EffectsByMaterial.Length; i++)
         {
             // Uses Contains so renamed instances like "Metal (Instance)" still match; the first
             // matching entry wins.
             if (_surface && _surface.name.Contains(EffectsByMaterial[i].getMaterialName()))
             {
-                return EffectsByMaterial[i].ImpactEffects[(int)(rand * EffectsByMaterial[i].ImpactEffects.Length)];
+                return EffectsByMaterial[i].ImpactEffects[Random.Range(0, EffectsByMaterial[i].ImpactEffects.Length)];
             }
         }
         // Unmatched or null surfaces fall back to the first entry, so the array must not be empty.
-        return EffectsByMaterial[0].ImpactEffects[(int)(rand * EffectsByMaterial[0].ImpactEffects.Length)];
+        return EffectsByMaterial[0].ImpactEffects[Random.Range(0, EffectsByMaterial[0].ImpactEffects.Length)];
 
     }
 

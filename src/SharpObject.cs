@@ -54,10 +54,10 @@ public class SharpObject : MonoBehaviour
                 if (CheckEdgeAlign(CutDirection)) 
                 {
                     // The base-to-tip line is cast first. The per-point sweeps since the last step
-                    // run only if that line hit nothing that counted.
+                    // run only if that line hit nothing that counted, and stop once one has dealt damage.
                     if(!Raycast(RayPoints[0].position, RayPoints[RayPoints.Length - 1].position))
                     {
-                        for (int i = 0; i < RayPoints.Length; i++)
+                        for (int i = 0; i < RayPoints.Length && HitTimeOutEnd < Time.time; i++)
                         {
                             Raycast(LastPositions[i], RayPoints[i].position);
                         }

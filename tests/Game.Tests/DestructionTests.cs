@@ -132,8 +132,11 @@ public class DestructionTests : SceneTest
         wall.pr_WallTile = StandIn.MakePrefab(tile).GetComponent<MeshRenderer>();
         wall.width = 5;
         wall.height = 5; // 0.2 tiles: a 1 x 1 wall
+        Child(go, "Preview", true); // tiles the editor preview left in the scene
+        Child(go, "Preview", true);
         go.SetActive(true);
         StandIn.Step();
+        Assert.Equal(0, Count("Preview"));
 
         Shoot(new Vector3(0.5f, 0.5f, -1), Vector3.forward, 10); // cell (2, 2)
         StandIn.Step();
@@ -236,13 +239,20 @@ public class DestructionTests : SceneTest
         Object.Destroy(bat);
         StandIn.Run(1);
 
-        foreach (GameObject owner in new[] { p.gameObject, new GameObject("Enemy") })
+        foreach (GameObject owner in new[] { p.gameObject, new GameObject("Enemy"), new GameObject("Reaper") })
         {
             GameObject blade = new GameObject("Blade");
             blade.SetActive(false);
             Transform[] points = { Child(blade, "Base", true).transform, Child(blade, "Tip", true).transform };
             points[0].localPosition = new Vector3(-2, 0, 0);
             points[1].localPosition = new Vector3(2, 0, 0);
+            if (owner.name == "Reaper") // a sickle: its chord misses, two points of its curve cut
+            {
+                points = new[] { points[0], Child(blade, "A", true).transform, Child(blade, "B", true).transform, points[1] };
+                points[1].localPosition = new Vector3(-0.1f, 0, 0);
+                points[2].localPosition = new Vector3(0.1f, 0, 0);
+                points[3].localPosition = new Vector3(-2, 1, 0);
+            }
             SharpObject sharp = blade.AddComponent<SharpObject>();
             StandIn.Set(sharp, "RayPoints", points);
             StandIn.Set(sharp, "Owner", owner);
@@ -256,7 +266,7 @@ public class DestructionTests : SceneTest
             }
             Object.Destroy(blade);
         }
-        Assert.Equal(250, p.Health);
+        Assert.Equal(220, p.Health);
     }
 
     [Fact]
