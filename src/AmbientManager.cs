@@ -184,12 +184,12 @@ public class AmbientManager : MonoBehaviour
         if (stdAudioSource)
         {
             stdAudioVolume = stdAudioSource.volume;
+            stdMaxVolume = stdAudioSource.volume;
         }
 
         // Reset on every validate and on Start, so defaults come from the scene's settings at that
         // moment.
         StartingSource = stdAudioSource;
-        stdMaxVolume = stdAudioSource.volume;
 
         stdAmbientColor = RenderSettings.ambientLight;
         TargetAmbientColor = stdAmbientColor;
@@ -313,6 +313,12 @@ public class AmbientManager : MonoBehaviour
     {
         // With areas still queued, the first becomes current instead of falling back to defaults.
         currentAreasQueue.Remove(leftArea);
+
+        // Leaving a queued area while still inside the current one keeps the current one.
+        if (leftArea != currentArea)
+        {
+            return;
+        }
 
         if (currentAreasQueue.Count > 0)
         {

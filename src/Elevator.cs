@@ -58,9 +58,8 @@ public class Elevator : SaveableObject
             // keeps running.
             if (Vector3.Distance(Platform.transform.localPosition + TargetVelocity, Target) < distance)
             {
-                // The step is computed from local position but added to world position, which only
-                // match when the parent has no rotation or scale.
-                Platform.transform.position += TargetVelocity;
+                // The step is computed from local position and added to it.
+                Platform.transform.localPosition += TargetVelocity;
             }
             
             // Volume follows speed; a 0.01 step gives volume 0.1.
@@ -111,11 +110,13 @@ public class Elevator : SaveableObject
         // afterwards.
         var platform = Platform;
         var soundLoop = SoundLoop;
+        var subSaveables = SubSaveableObjects;
 
         JsonUtility.FromJsonOverwrite(saveData.CustomData, this);
 
         Platform = platform;
         SoundLoop = soundLoop;
+        SubSaveableObjects = subSaveables;
 
         // currentPosition is a world position and is applied as one.
         Platform.position = currentPosition;

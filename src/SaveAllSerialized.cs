@@ -18,7 +18,10 @@ public class SaveAllSerialized : SaveableObject
     public override void Deserialize(SaveObjData obj)
     {
         base.Deserialize(obj);
-        // Writes the saved values directly into this live component.
+        // Writes the saved values directly into this live component; the sub-object references are
+        // kept, as saved instance ids point at the objects of the saving session.
+        SaveableObject[] subSaveables = SubSaveableObjects;
         JsonUtility.FromJsonOverwrite(obj.CustomData, this);
+        SubSaveableObjects = subSaveables;
     }
 }

@@ -136,8 +136,6 @@ public class SaveManager : MonoBehaviour
     /// </summary>
     public static bool Load(string filename)
     {
-        isLoading = true;
-        GameManager.bGameOver = false;
         print("test");
         string jsonFile = FileManager.ReadFile(filename + ".json", SaveFileDirectory);
         if (jsonFile == null)
@@ -165,8 +163,10 @@ public class SaveManager : MonoBehaviour
 
                 return false;
             }
-            // Cleanup runs only after the version check, so a rejected file leaves the scene
-            // untouched.
+            // Cleanup and the loading and game-over flags come only after the version check, so a
+            // rejected file leaves the scene and the flags untouched.
+            isLoading = true;
+            GameManager.bGameOver = false;
             PreLoadCleanup();
 
             //switch scene

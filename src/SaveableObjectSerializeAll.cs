@@ -18,8 +18,11 @@ public class SaveableObjectSerializeAll : SaveableObject
     {
         base.Deserialize(saveData);
         // Overwrites the fields after the base restore, so values in CustomData replace any the
-        // base set.
+        // base set; the sub-object references are kept, as saved instance ids point at the objects
+        // of the saving session.
+        SaveableObject[] subSaveables = SubSaveableObjects;
         JsonUtility.FromJsonOverwrite(saveData.CustomData,this);
+        SubSaveableObjects = subSaveables;
     }
     #endregion
 

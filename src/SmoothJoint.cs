@@ -15,8 +15,8 @@ public class SmoothJoint : MonoBehaviour
         Offset = Parent.transform.position - transform.position;
     }
 
-    // Update is called once per frame
-    void Update()
+    // FixedUpdate is called once per physics step, the step the force is scaled for
+    void FixedUpdate()
     {
         transform.rotation = Quaternion.Lerp(transform.rotation, Parent.transform.rotation, RotateStrength * Time.deltaTime);
         rbody.AddForce(CalculateForce(rbody));

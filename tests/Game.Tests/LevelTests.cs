@@ -485,6 +485,30 @@ public class LevelTests : SceneTest
     }
 
     [Fact]
+    public void L12_LeavingAnOverlappedAreaKeepsTheOtherAndASilentManagerKeepsTheDefaults()
+    {
+        LoadMain();
+        Rigidbody player = Body("Player", new Vector3(40, 0, 20));
+        Color std = RenderSettings.ambientLight;
+        new GameObject("Ambient", typeof(AmbientManager));
+        AmbientArea a = Trigger<AmbientArea>(new Vector3(20, 1, 20), 10), c = Trigger<AmbientArea>(new Vector3(28, 1, 20), 10);
+        a.AreaAmbientColor = Color.red;
+        c.AreaAmbientColor = Color.blue;
+        a.AmbientFadeSpeed = c.AmbientFadeSpeed = 25;
+        StandIn.Step();
+
+        foreach (float x in new[] { 18f, 24f, 30f })
+        {
+            player.transform.position = new Vector3(x, 0, 20);
+            StandIn.Run(0.5f);
+        }
+        Near(Color.blue, RenderSettings.ambientLight);
+        player.transform.position = new Vector3(40, 0, 20);
+        StandIn.Run(0.5f);
+        Near(std, RenderSettings.ambientLight);
+    }
+
+    [Fact]
     public void L13_LightCullingLightsOnlyWithThePlayerInsideAndBlinkingLightToggles()
     {
         GameObject lamp = new GameObject("Lamp");
@@ -573,6 +597,8 @@ public class LevelTests : SceneTest
     [Fact]
     public void L15_FollowersLerpFollowerSmoothLookAtAndSmoothJoint()
     {
+        // Two frames to each physics step.
+        Time.captureDeltaTime = 0.01f;
         Transform target = Make("Target", new Vector3(10, 0, 0)).transform;
         target.rotation = Quaternion.Euler(0, 90, 0);
         LerpFollower follower = new GameObject("Follower").AddComponent<LerpFollower>();

@@ -94,7 +94,7 @@ public class SaveTests : SceneTest
     public void S1_SubObjectsAreSavedWithTheirParentAndMissingOnesStayRemoved()
     {
         LoadMain();
-        GameObject crate = Make("Crate", Vector3.zero, typeof(SaveableObject));
+        GameObject crate = Make("Crate", Vector3.zero, typeof(SaveableObjectSerializeAll));
         SaveableObject lid = Make("Lid", Vector3.zero, typeof(SaveableObject)).GetComponent<SaveableObject>();
         SaveableObject label = Make("Label", Vector3.zero, typeof(SaveableObject)).GetComponent<SaveableObject>();
         lid.transform.SetParent(crate.transform);
@@ -112,8 +112,10 @@ public class SaveTests : SceneTest
         Press(KeyCode.F9);
 
         SaveableObject[] all = Object.FindObjectsOfType<SaveableObject>();
-        Assert.Equal(new Vector3(5, 2, 5), Assert.Single(all, s => s.name == "Lid").transform.position);
+        lid = Assert.Single(all, s => s.name == "Lid");
+        Assert.Equal(new Vector3(5, 2, 5), lid.transform.position);
         Assert.DoesNotContain(all, s => s.name == "Label");
+        Assert.Same(lid, Object.FindObjectOfType<SaveableObjectSerializeAll>().SubSaveableObjects[0]);
     }
 
     [Fact]
