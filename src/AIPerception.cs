@@ -319,8 +319,8 @@ public class AIPerception : MonoBehaviour
     }
 
     /// <summary>
-    /// Distance adds to the score. With weight 1, a node 10 away with SatisfyValue 5 scores 15 and
-    /// beats one 2 away with SatisfyValue 10, which scores 12.
+    /// Distance lowers the score. With weight 1, a node 2 away with SatisfyValue 10 scores 8 and
+    /// beats one 10 away with SatisfyValue 15, which scores 5.
     /// </summary>
     public AINode GetBest(List<AINode> nodes, float distanceWeight = 1){
 
@@ -329,7 +329,7 @@ public class AIPerception : MonoBehaviour
 
         float _value = 0;
         foreach (AINode node in nodes) {
-            _value = node.SatisfyValue + Vector3.Distance(transform.position, node.transform.position) * distanceWeight;
+            _value = node.SatisfyValue - Vector3.Distance(transform.position, node.transform.position) * distanceWeight;
             if (_value > _bestvalue) {
                 _bestvalue = _value;
                 _best = node;

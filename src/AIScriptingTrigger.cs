@@ -51,10 +51,12 @@ public class AIScriptingTrigger : MonoBehaviour
             if(TriggerLimit > 0)
             {
                 if(Faction == -1 || node.character.GetFaction() == Faction)
+                {
                     CommandAICharacter((CAICharacter)node.character);
+                    // Only a commanded character uses up the limit.
+                    TriggerLimit--;
+                }
             }
-            // Decremented for every CAICharacter in range, even when its faction does not match.
-            TriggerLimit--;
         }
     }
 

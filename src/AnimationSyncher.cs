@@ -59,12 +59,12 @@ public class AnimationSyncher : MonoBehaviour
                 return;
             }
             // During the start delay the follower also snaps onto the lead point; too large a gap
-            // after MagnetTime breaks the link.
+            // within MagnetTime breaks the link.
             if (startDelayCounter < StartDelay)
             {
                 Lerp();
                 LookAtRotation();
-                if (Attach() > maxDistance && MagnetTime < startDelayCounter)
+                if (Attach() > maxDistance && startDelayCounter < MagnetTime)
                 {
                     //overextended cancel link
                     print("Cancel Grab");
@@ -157,8 +157,8 @@ public class AnimationSyncher : MonoBehaviour
         {
             Follower.SetGrabbedmode(false, Character.GRABTYPE.KNOCKOVER);
         }
-        // Needs FollowPoint set; BreakLink is also called when it is missing.
-        Debug.DrawLine(LeadPosition, FollowPoint.position, new Color(0, 0.5f, 0.5f), 0.25f);
+        // BreakLink is also called when FollowPoint is missing.
+        if (FollowPoint) Debug.DrawLine(LeadPosition, FollowPoint.position, new Color(0, 0.5f, 0.5f), 0.25f);
         bActive = false;
     }
     public void SetActive(bool _val)

@@ -127,12 +127,15 @@ public class DamageableJoint : MonoBehaviour ,IDamageable<int>
 
         }
         rbody = gameObject.AddComponent<Rigidbody>();
-        rbody.mass = fmass;
+        // The default fmass of -1 keeps the Rigidbody's own mass.
+        if (fmass > 0)
+            rbody.mass = fmass;
         rbody.angularDrag = 1.2f;
 
         //compute velocity spring-like based on position last frame
         velocity = (transform.position - lastPos);
-        angularVelocity = new Vector3((Quaternion.FromToRotation(transform.forward, lastRot)).eulerAngles.x, (Quaternion.FromToRotation(transform.forward, lastRot)).eulerAngles.y, (Quaternion.FromToRotation(transform.forward, lastRot)).eulerAngles.z);
+        // The turn from last step's facing to now, each angle wrapped into -180..180.
+        angularVelocity = new Vector3(Mathf.DeltaAngle(0, (Quaternion.FromToRotation(lastRot, transform.forward)).eulerAngles.x), Mathf.DeltaAngle(0, (Quaternion.FromToRotation(lastRot, transform.forward)).eulerAngles.y), Mathf.DeltaAngle(0, (Quaternion.FromToRotation(lastRot, transform.forward)).eulerAngles.z));
 
         // velocity is a one-step displacement. Dividing by fixedDeltaTime gives a speed, scaled by
         // mass and 30. Example: 0.02 m in 0.02 s gives 1 m/s, so the force is 30 * mass.
@@ -213,7 +216,7 @@ public class DamageableJoint : MonoBehaviour ,IDamageable<int>
     public void OnCollisionEnter (Collision collision) {
         // Spawns one blood pool per hit, and only on non-flesh surfaces within 30 degrees of flat
         // ground. "(Instance)" is the suffix Unity gives a material copied at runtime.
-        if (bDamaged && parentDamageMangager.pr_BloodPool) {
+        if (bDamaged && parentDamageMangager && parentDamageMangager.pr_BloodPool) {
             if (collision.contacts.Length != 0) {
                 if (collision.contacts[0].otherCollider.material.name != "Flesh (Instance)" && Vector3.Angle(Vector3.up, collision.contacts[0].normal) < 30f) {
                     Instantiate(parentDamageMangager.pr_BloodPool, collision.contacts[0].point, Quaternion.LookRotation(-collision.contacts[0].normal));

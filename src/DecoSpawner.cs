@@ -38,9 +38,10 @@ public class DecoSpawner : MonoBehaviour
             // Throws if SpawnableObjects is empty, since Range(0, 0) returns 0.
             int idx = Random.Range(0, SpawnableObjects.Count);
 
-            // The return value is ignored, so a failed sample spawns at the default hit position.
-            // Area mask 1 limits the search to the first area.
-            NavMesh.SamplePosition(center + vec, out hit, radius, 1);
+            // A failed sample spawns nothing for this point. Area mask 1 limits the search to the
+            // first area.
+            if (!NavMesh.SamplePosition(center + vec, out hit, radius, 1))
+                continue;
 
             Instantiate(SpawnableObjects[idx], hit.position, Quaternion.identity);
 

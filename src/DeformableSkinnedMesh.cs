@@ -77,8 +77,8 @@ public class DeformableSkinnedMesh : DamageManager {
             rInnerModel.SetActive(true);
             Debug.DrawLine(_impact, _impact + _direction, Color.green, 1.0f);
             // The impact is moved into local space so it can be compared with the baked vertex
-            // positions.
-            _impact = this.transform.InverseTransformPoint(_impact);
+            // positions; the base still gets it in world space.
+            Vector3 localImpact = this.transform.InverseTransformPoint(_impact);
             Mesh m = new Mesh();
             // Baking gives the current posed vertices, so distances follow the animated pose
             // rather than the bind pose.
@@ -95,7 +95,7 @@ public class DeformableSkinnedMesh : DamageManager {
             for (int i = 0; i < nverts.Length; i++)
             {
 
-                distance = Vector3.Distance(_impact, nverts[i]);
+                distance = Vector3.Distance(localImpact, nverts[i]);
                 if (distance < close)
                 {
                     close = distance;

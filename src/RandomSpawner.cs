@@ -29,8 +29,9 @@ public class RandomSpawner : MonoBehaviour {
             int _randomSelection = Random.Range(0, SpawnableObjects.Count);
             
                     // Samples the NavMesh within radius of a random point using area mask 1. If
-                    // nothing is found, hit keeps its default position.
-                    UnityEngine.AI.NavMesh.SamplePosition(center+ randomDirection, out hit, radius, 1);
+                    // nothing is found, nothing is spawned for this point.
+                    if (!UnityEngine.AI.NavMesh.SamplePosition(center+ randomDirection, out hit, radius, 1))
+                        continue;
 
           GameObject _object= Instantiate(SpawnableObjects[_randomSelection], hit.position, Quaternion.identity);
 

@@ -15,6 +15,7 @@ public class SpawnPoint : SaveableObjectSerializeAll
     [SerializeField] private AINode rPatroulTarget;
     [SerializeField] private bool bRunOnSpawn;
     public int spawnIndex = -1; 
+    bool bTimerRunning;
 
     // Start is called before the first frame update
     void Start()
@@ -28,6 +29,7 @@ public class SpawnPoint : SaveableObjectSerializeAll
 
     IEnumerator Timer()
     {
+        bTimerRunning = true;
         if(fDelay > 0)
         {
             yield return new WaitForSeconds(fDelay);
@@ -47,17 +49,23 @@ public class SpawnPoint : SaveableObjectSerializeAll
             // resumes counting.
             yield return new WaitForSeconds(fSpawnrate_waitTime);
         }
+        bTimerRunning = false;
+    }
+
+    void OnDisable()
+    {
+        // A deactivated object's Timer stops, so the next activation starts it again.
+        bTimerRunning = false;
     }
 
 
     /// <summary>
-    /// Each activation starts another Timer, so toggling on while one is still running makes two
-    /// run in parallel.
+    /// An activation starts the Timer only when none is running; a running one resumes spawning.
     /// </summary>
     public void SetActivated(bool val)
     {
         bActive = val;
-        if (bActive)
+        if (bActive && !bTimerRunning)
         {
             StartCoroutine(Timer());
         }

@@ -275,9 +275,7 @@ namespace ComponentAI
                 return;
             }
 
-            // Random.value can return 1.0, so idx may equal array.Length; with a one-element
-            // array, for example, a value of 1.0 gives idx 1.
-            var idx = (int)(UnityEngine.Random.value * array.Length);
+            var idx = UnityEngine.Random.Range(0, array.Length);
             VoiceFader.PlayClip(array[idx], true);
         }
 
@@ -433,8 +431,8 @@ namespace ComponentAI
         {
 
             // Both angles are divided by 180, so each axis falls in [-1, 1]. x is the pitch around
-            // the world right axis and y is the yaw around up.
-            return new Vector2(Vector3.SignedAngle(A, B, Vector3.right) / 180, Vector3.SignedAngle(A, B, Vector3.up) / 180);
+            // the character's right axis and y is the yaw around up, each measured in its own plane.
+            return new Vector2(Vector3.SignedAngle(Vector3.ProjectOnPlane(A, transform.right), Vector3.ProjectOnPlane(B, transform.right), transform.right) / 180, Vector3.SignedAngle(Vector3.ProjectOnPlane(A, Vector3.up), Vector3.ProjectOnPlane(B, Vector3.up), Vector3.up) / 180);
         }
 
         /*
@@ -454,9 +452,8 @@ namespace ComponentAI
         public void Melee(Transform target)
         {
             AimTarget = target;
-            // The timer is extended by 5 s, not reset. If it was -1 (no look active), it becomes
-            // 4, which is already in the past, so the next slow update clears the target.
-            LookAtTimer += 5f;
+            // A running look is extended by 5 s; with none active (-1 or past) it runs 5 s from now.
+            LookAtTimer = Mathf.Max(LookAtTimer, Time.time) + 5f;
             rAnimator.SetTrigger("Melee");
         }
 
@@ -470,7 +467,7 @@ namespace ComponentAI
          */
         public void Grab()
         {
-            LookAtTimer += 5f;
+            LookAtTimer = Mathf.Max(LookAtTimer, Time.time) + 5f;
             rAnimator.SetBool("Grab", true);
         }
 

@@ -216,6 +216,10 @@ namespace ComponentAI
 
                     yield return new WaitForSeconds(rCurrenTarget.node.ConsumeTime);
 
+                    // A distraction may have cleared the target during the wait.
+                    if (rCurrenTarget == null)
+                        break;
+
                     // Consume may hand back a follow-up node. A null result ends this target, and
                     // the next Behaviour pass goes back to patrolling.
                     AINode next = rCurrenTarget.node.Consume(this, 1f);
@@ -275,9 +279,10 @@ namespace ComponentAI
                     if (cMovement.GetReachableDistance() > 50f)
                     {
                         cAnimation.StartCustomAnimation(201);
-                        // The mode switch is permanent here; only damage (TakeDamage) turns
-                        // defensive back into aggressive.
+                        // The target is dropped, and the mode switch is permanent here; only damage
+                        // (TakeDamage) turns defensive back into aggressive.
                         cancel = true;
+                        rCurrenTarget = null;
                         Mode = AIMode.DEFENSIVE;
                     }
                     else
@@ -511,7 +516,7 @@ namespace ComponentAI
 
         public void SetTarget(NodeMemory nodeMem)
         {
-            Log("Switch to new Target " + nodeMem.node);
+            Log("Switch to new Target " + nodeMem?.node);
             rCurrenTarget = nodeMem;
         }
 
@@ -535,13 +540,14 @@ namespace ComponentAI
 
         /// <summary>
         /// Samples the NavMesh within fPatroulRange of a random offset, using area mask 1. If no
-        /// point is found, the NavMeshHit position stays at its default.
+        /// point is found, the creature stays where it is.
         /// </summary>
         Vector3 RandomPatroulPoint()
         {
             NavMeshHit closestHit = new NavMeshHit();
             Vector3 randomDirection = Random.insideUnitSphere * fPatroulRange;
-            NavMesh.SamplePosition(transform.position + randomDirection, out closestHit, fPatroulRange, 1);
+            if (!NavMesh.SamplePosition(transform.position + randomDirection, out closestHit, fPatroulRange, 1))
+                return transform.position;
 
             return closestHit.position;
         }

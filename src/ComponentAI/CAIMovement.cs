@@ -96,8 +96,6 @@ namespace ComponentAI
             gm = GameManager.getInstance();
             navAgent = GetComponent<NavMeshAgent>();
 
-            StartCoroutine(OffMeshChecker());
-            StartCoroutine(PathUpdate());
             // Walk speed is forced only when the agent's speed matches neither configured speed. A
             // speed already set to walk or run is kept.
             if (navAgent.speed != fWalkSpeed && navAgent.speed != fRunSpeed)
@@ -112,6 +110,9 @@ namespace ComponentAI
 
         private void OnEnable()
         {
+            // Started here, so they run again when a deactivated character comes back.
+            StartCoroutine(OffMeshChecker());
+            StartCoroutine(PathUpdate());
             navAgent.isStopped = false;
 
             if (TargetObject)
@@ -461,7 +462,7 @@ namespace ComponentAI
                 float angle = Random.Range(-_SearchAngle, _SearchAngle);
                 Vector3 Target = transform.position + Quaternion.AngleAxis(angle, Vector3.up) * (offset * _distance);
 
-                bool blocked = NavMesh.Raycast(transform.position, transform.position + offset * _distance, out NavMeshHit hit, navAgent.areaMask);
+                bool blocked = NavMesh.Raycast(transform.position, Target, out NavMeshHit hit, navAgent.areaMask);
 
                 if (blocked)
                 {
