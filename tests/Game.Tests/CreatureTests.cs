@@ -50,7 +50,6 @@ public class CreatureTests : SceneTest
         DamageableJoint head = Child(root, "Head", new Vector3(0, 0.6f, 0.1f), typeof(SphereCollider), typeof(DamageableJoint)).GetComponent<DamageableJoint>();
         head.GetComponent<SphereCollider>().radius = 0.2f;
         head.parentJoint = torso;
-        head.fmass = 5f;
         StandIn.Set(head, "fDamageMultiplier", 2f);
         Child(go.transform, "EyeLine", new Vector3(0, 1.6f, 0.15f));
         StandIn.Set(c, "rHead", head.transform);
@@ -124,6 +123,10 @@ public class CreatureTests : SceneTest
         Assert.False(food);
         Assert.InRange(closest, 0, 0.5f);
         Assert.InRange(c.GetComponent<AINeeds>().GetNeedValue(NEEDS.HUNGER), 0, 10);
+
+        AINode near = AINode.SpawnNew(c.transform.position + Vector3.right * 2, NEEDS.HUNGER), far = AINode.SpawnNew(c.transform.position + Vector3.left * 10, NEEDS.HUNGER);
+        far.SatisfyValue = 15;
+        Assert.Same(near, c.GetComponent<AIPerception>().GetBest(new List<AINode> { near, far }));
     }
 
     [Fact]
@@ -168,6 +171,21 @@ public class CreatureTests : SceneTest
         Assert.Equal(CAICharacter.AIMode.AGGRESSVE, c.Mode);
     }
 
+    // A distraction during a meal does not stop the creature: it still comes back and eats.
+    [Fact]
+    public void A4_DistractionWhileEatingLeavesTheCreatureActing()
+    {
+        World();
+        CAICharacter c = Creature(Vector3.zero, x => Need(x, NEEDS.HUNGER, 50, 1));
+        AINode food = AINode.SpawnNew(new Vector3(0, 0, 6), NEEDS.HUNGER, 0.5f);
+        food.ConsumeTime = 3;
+        Closest(c, food.transform.position, 20, () => Flat(c.transform.position, food.transform.position) < 0.45f);
+        StandIn.Run(1);
+        AIManager.getInstance().CreateAISound(new Vector3(4, 0, 6), 20, SOUNDTYPE.FORCEDISTRACT);
+        Closest(c, food.transform.position, 30, () => !food);
+        Assert.False(food);
+    }
+
     // A bullet of `damage` fired from `from` at `at`, as a gun fires its projectile prefab.
     static void Shoot(Vector3 from, Vector3 at, int damage)
     {
@@ -208,6 +226,19 @@ public class CreatureTests : SceneTest
         Assert.NotNull(ragdoll.Find("Head/Wound(Clone)"));
         Assert.Equal(NEEDS.HUNGER, c.GetNode().needType);
         Assert.Null(c.GetNode().character);
+    }
+
+    [Fact]
+    public void A6_RagdollTakesTheBodysTurnAndLimbsKeepTheDefaultMass()
+    {
+        World();
+        CAICharacter c = Creature(Vector3.zero, x => StandIn.Set(x, "fPatroulRange", 0f));
+        StandIn.Run(0.5f);
+        c.transform.rotation = Quaternion.Euler(0, -2, 0);
+        c.TakeDamage(150);
+        StandIn.Run(0.05f);
+        Assert.InRange(c.transform.parent.GetComponent<Rigidbody>().angularVelocity.y, -10, -0.001f);
+        Assert.Equal(1, c.transform.parent.Find("Head").GetComponent<Rigidbody>().mass);
     }
 
     [Fact]
@@ -259,12 +290,15 @@ public class CreatureTests : SceneTest
     public void A8_MoveToTriggerSendsTheCreatureRunningToItsNode()
     {
         World();
-        CAICharacter c = Creature(Vector3.zero, x => StandIn.Set(x, "fPatroulRange", 0f));
+        Action<CAICharacter> calm = x => { StandIn.Set(x, "fPatroulRange", 0f); x.Mode = CAICharacter.AIMode.IGNORE; };
+        Creature(new Vector3(0, 0, -2), x => { calm(x); StandIn.Set(x, "iFaction", 2); });
+        CAICharacter c = Creature(Vector3.zero, calm);
         AINode post = AINode.SpawnNew(new Vector3(6, 0, -6), NEEDS.EXPLORE, 0.5f);
         AIMoveToTrigger trigger = Make("Trigger", new Vector3(0, 0, 2), typeof(AIMoveToTrigger)).GetComponent<AIMoveToTrigger>();
         trigger.Target = post;
         trigger.TriggerLimit = 1;
         trigger.Radius = 5;
+        trigger.Faction = 1;
 
         Assert.InRange(Closest(c, post.transform.position, 10, () => !post), 0, 0.5f);
         Assert.False(post);
@@ -289,6 +323,9 @@ public class CreatureTests : SceneTest
         onUse.AddPersistentListener(() => used++);
         StandIn.Set(custom, "OnUse", onUse);
         StandIn.Validate(gap);
+        StandIn.Step();
+        c.gameObject.SetActive(false);
+        c.gameObject.SetActive(true);
 
         bool jumped = false;
         Closest(c, food.transform.position, 20, () => { jumped |= c.cMovement.bIsOnOffMeshJump && c.GetComponent<NavMeshAgent>().isOnOffMeshLink; return !food; });
@@ -332,8 +369,18 @@ public class CreatureTests : SceneTest
         Assert.Equal(3, counts.Min());
         Assert.Equal(7, counts.Max());
 
+        GameObject rock = StandIn.MakePrefab(new GameObject("Rock"));
+        SpawnPoint rocks = Make("Rocks", new Vector3(-30, 0, 0), typeof(SpawnPoint)).GetComponent<SpawnPoint>();
+        StandIn.Set(rocks, "iSpawns", 3);
+        rocks.SpawnableObjects = new[] { rock };
+        StandIn.Step();
+        rocks.SetActivated(false);
+        rocks.SetActivated(true); // the running timer goes on; no second one
+        StandIn.Run(1);
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == "Rock(Clone)");
+
         DecoSpawner deco = Make("Deco", Vector3.zero, typeof(DecoSpawner)).GetComponent<DecoSpawner>();
-        StandIn.Set(deco, "SpawnableObjects", new List<GameObject> { StandIn.MakePrefab(new GameObject("Rock")) });
+        StandIn.Set(deco, "SpawnableObjects", new List<GameObject> { rock });
         StandIn.Set(deco, "amount", 4f);
         StandIn.Set(deco, "center", new Vector3(30, 0, 30));
         StandIn.Set(deco, "radius", 3f);
@@ -357,6 +404,14 @@ public class CreatureTests : SceneTest
         Assert.False(prey.GetGrabSyncState());
         Assert.False(prey.GetComponent<Animator>().GetBool("Grabbed"));
         Assert.Equal(0.5f, prey.GetComponent<NavMeshAgent>().radius);
+
+        // A prey that is gone while held ends the link.
+        for (float t = 0; t < 10 && !prey.GetGrabSyncState(); t += Time.deltaTime)
+            StandIn.Step();
+        UnityEngine.Object.Destroy(prey.gameObject);
+        StandIn.Run(0.5f);
+        Assert.False(c.GetComponent<AnimationSyncher>().GetActive());
+        Assert.False(c.GetComponent<Animator>().GetBool("Grab"));
     }
 
     // The chase is dropped for the sound, and the prey jumping away (a checkpoint return) does not
@@ -405,6 +460,8 @@ public class CreatureTests : SceneTest
         Assert.Same(ally, eyes.ClosestAlly.node.character);
         Assert.Same(enemy, eyes.ClosestEnemy.node.character);
         Assert.Same(enemy, c.GetTargetCharacter());
+        c.SetTarget((AINode)null);
+        Assert.Null(c.GetTargetCharacter());
     }
 
     [Fact]
@@ -429,6 +486,7 @@ public class CreatureTests : SceneTest
 
         Assert.InRange(animator.GetFloat("Speed"), 0.3f, 1);
         Assert.InRange(animator.GetFloat("TurnAngle"), 0.15f, 0.25f);
+        Assert.InRange(animator.GetFloat("AngleX"), 0.15f, 0.17f); // only the start value of 0.5 fading: the level food adds no pitch
         Assert.All(c.GetComponentsInChildren<LegIK>(), leg => Assert.True(leg.bLocked));
         Assert.InRange(UnityEngine.Object.FindObjectsOfType<SmartAudio>().Count(s => Mathf.Abs(s.transform.position.y - 0.9f) < 0.01f), 2, 20);
 
