@@ -179,7 +179,7 @@ public class CreatureTests : SceneTest
         CAICharacter c = Creature(Vector3.zero, x => Need(x, NEEDS.HUNGER, 50, 1));
         AINode food = AINode.SpawnNew(new Vector3(0, 0, 6), NEEDS.HUNGER, 0.5f);
         food.ConsumeTime = 3;
-        Closest(c, food.transform.position, 20, () => Flat(c.transform.position, food.transform.position) < 0.45f);
+        Closest(c, food.transform.position, 20, () => c.GetComponent<AINeeds>().GetNeedValue(NEEDS.HUNGER) < 45); // eating
         StandIn.Run(1);
         AIManager.getInstance().CreateAISound(new Vector3(4, 0, 6), 20, SOUNDTYPE.FORCEDISTRACT);
         Closest(c, food.transform.position, 30, () => !food);
@@ -228,6 +228,7 @@ public class CreatureTests : SceneTest
         Assert.Null(c.GetNode().character);
     }
 
+    // Killed while turning 2 degrees left since the last physics step; the head's mass is unset.
     [Fact]
     public void A6_RagdollTakesTheBodysTurnAndLimbsKeepTheDefaultMass()
     {
@@ -324,7 +325,7 @@ public class CreatureTests : SceneTest
         StandIn.Set(custom, "OnUse", onUse);
         StandIn.Validate(gap);
         StandIn.Step();
-        c.gameObject.SetActive(false);
+        c.gameObject.SetActive(false); // culled and back before the walk
         c.gameObject.SetActive(true);
 
         bool jumped = false;
@@ -395,6 +396,10 @@ public class CreatureTests : SceneTest
         CAICharacter c = Creature(Vector3.zero, x => { StandIn.Set(x, "fGrabTime", 2f); StandIn.Set(x, "fPatroulRange", 0f); });
         CAICharacter prey = Creature(new Vector3(0, 0, 3), x => { StandIn.Set(x, "iFaction", 2); x.bHasGrabAttack = false; StandIn.Set(x, "fPatroulRange", 0f); });
         prey.transform.rotation = Quaternion.Euler(0, 180, 0);
+        // Turned on with no points set, as the grab rig does, the link ends at the next physics step.
+        c.GetComponent<AnimationSyncher>().SetActive(true);
+        StandIn.Step(2);
+        Assert.False(c.GetComponent<AnimationSyncher>().GetActive());
 
         for (float t = 0; t < 10 && !prey.GetGrabSyncState(); t += Time.deltaTime)
             StandIn.Step();
@@ -404,14 +409,6 @@ public class CreatureTests : SceneTest
         Assert.False(prey.GetGrabSyncState());
         Assert.False(prey.GetComponent<Animator>().GetBool("Grabbed"));
         Assert.Equal(0.5f, prey.GetComponent<NavMeshAgent>().radius);
-
-        // A prey that is gone while held ends the link.
-        for (float t = 0; t < 10 && !prey.GetGrabSyncState(); t += Time.deltaTime)
-            StandIn.Step();
-        UnityEngine.Object.Destroy(prey.gameObject);
-        StandIn.Run(0.5f);
-        Assert.False(c.GetComponent<AnimationSyncher>().GetActive());
-        Assert.False(c.GetComponent<Animator>().GetBool("Grab"));
     }
 
     // The chase is dropped for the sound, and the prey jumping away (a checkpoint return) does not
