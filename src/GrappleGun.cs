@@ -107,9 +107,13 @@ public class GrappleGun : Gun
     {
         base.OnHolster();
 
-        // Hooks are forgotten without being released, so their ropes stay attached after
-        // holstering.
+        // Releases every hook so no rope stays attached to a player who put the gun away.
+        foreach (GrappleProjectile gp in ref_lastProjectiles)
+        {
+            gp.Release();
+        }
         ref_lastProjectiles.Clear();
+        ref_lastProjectile = null;
         if (ref_GrappleinViewModel)
         {
             ref_GrappleinViewModel.SetActive(true);

@@ -33,7 +33,7 @@ public class NavigatorMapManager : MonoBehaviour
 
             
             // Looks straight down with the target's forward at the top of the map.
-            ref_mapCamera.transform.rotation = Quaternion.LookRotation(Vector3.down, -Target.up);
+            ref_mapCamera.transform.rotation = Quaternion.LookRotation(Vector3.down, Target.forward);
             
             
 			ref_TargetIcon.transform.position = Target.transform.position;

@@ -64,8 +64,8 @@ public class Projectile : MonoBehaviour
     public void setTimeScale(float newScale, Vector3 hitpoint)
     {
         timeScale = newScale;
-        // Divides the now-absolute expiry time, not the remaining time.
-        Lifetime /= newScale;
+        // Stretches the remaining time; Lifetime is an absolute expiry time since Start.
+        Lifetime = Time.time + (Lifetime - Time.time) / newScale;
         transform.position = hitpoint;
 
     }
@@ -93,9 +93,7 @@ public class Projectile : MonoBehaviour
             return;
         }
         MoveVector = MoveVector - MoveVector * SpeedFallof * Time.deltaTime;
-        // Gravity is subtracted once per frame with no deltaTime, so the drop depends on frame
-        // rate.
-        MoveVector = MoveVector - Vector3.up * Gravity;//perm speed downwards
+        MoveVector = MoveVector - Vector3.up * Gravity * Time.deltaTime;//perm speed downwards
 
         transform.rotation = Quaternion.LookRotation(MoveVector);
 

@@ -343,6 +343,10 @@ public class Rope : MonoBehaviour, IUsable
         //setattach
         NewRope.rootRope = rootRope;
         NewRope.AttachRope = this;
+        if (rootRope)
+        {
+            rootRope.AttachRope = NewRope;
+        }
 
         NewRope.UpdateModel();
 
@@ -462,6 +466,10 @@ public class Rope : MonoBehaviour, IUsable
 
         Destroy(rootRope.gameObject);
         rootRope = rootRope.rootRope;
+        if (rootRope)
+        {
+            rootRope.AttachRope = this;
+        }
         numRopes--;
         if(numRopes == 1)
         {
@@ -556,7 +564,8 @@ public class Rope : MonoBehaviour, IUsable
 
     public void Use(Character user)
     {
-        transform.position.Set(0,0,0);
+        rootTransform = user.GetTransform();
+        rootOffset.Set(0,0,0);
         rootRBody = user.GetTransform().GetComponent<Rigidbody>();
         return;
     }

@@ -161,6 +161,29 @@ public class WeaponTests : SceneTest
     }
 
     [Fact]
+    public void W2_DropIsAlikeAtAnyFrameRateAndTimeShieldStretchesTheLifetimeLeft()
+    {
+        float[] drops = new float[2];
+        for (int i = 0; i < 2; i++)
+        {
+            Time.captureDeltaTime = 1 / (60f - 30 * i);
+            Projectile shot = Shot<Projectile>(20, Prefab("Mark"));
+            StandIn.Set(shot, "Gravity", 2f);
+            StandIn.Run(0.5f);
+            drops[i] = shot.transform.position.y;
+        }
+        Assert.InRange(drops[0] - drops[1], -0.03f, 0.03f);
+
+        StandIn.Run(9);
+        GameObject shield = Make("Shield", new Vector3(0, 0, 2), typeof(BoxCollider), typeof(TimeShield));
+        StandIn.Set(shield.GetComponent<TimeShield>(), "Scale", 0.5f);
+        Projectile slowed = Shot<Projectile>(20, Prefab("Mark"));
+        StandIn.Set(slowed, "Lifetime", 1f);
+        StandIn.Run(2.5f);
+        Assert.True(slowed == null);
+    }
+
+    [Fact]
     public void W3_ExplosionDamagesLessWithDistanceMarksHitsAndPushesBodies()
     {
         GameObject mark = Prefab("Mark");
@@ -284,6 +307,10 @@ public class WeaponTests : SceneTest
         Assert.False(player.GetComponentInChildren<RecoilSpring>().bAiming);
         Assert.True(first == null);
         Assert.Equal(second, UnityEngine.Object.FindObjectsOfType<Rope>().Single());
+
+        Press(KeyCode.Alpha1);
+        StandIn.Run(1);
+        Assert.True(second == null);
     }
 
     // Moves `end` to `to` over a second, as a body would swing.
@@ -322,6 +349,45 @@ public class WeaponTests : SceneTest
         end.position = new Vector3(500, 1, 0);
         StandIn.Run(0.5f);
         Assert.True(rope == null);
+    }
+
+    [Fact]
+    public void W5_RopeWrappedTwiceBreaksWholeFromItsRoot()
+    {
+        Make("Pillar", new Vector3(5, 1, 1), typeof(BoxCollider));
+        Make("Pillar", new Vector3(8, 1, 2.5f), typeof(BoxCollider));
+        foreach (int bends in new[] { 2, 1 })
+        {
+            Transform post = Make("Post", new Vector3(0, 1, 0)).transform;
+            Transform end = Make("End", new Vector3(10, 1, 0)).transform;
+            Rope rope = new GameObject("Rope").AddComponent<Rope>();
+            StandIn.Set(rope, "CollisionMask", (LayerMask)~0);
+            rope.Init(post, end, null, null);
+            StandIn.Step(2);
+            Sweep(end, new Vector3(10, 1, 5));
+            Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<Rope>().Length);
+            // Straightens the bend at the second pillar only.
+            Sweep(end, new Vector3(10, 1, 5 - 3 * (2 - bends)));
+            Assert.Equal(bends + 1, UnityEngine.Object.FindObjectsOfType<Rope>().Length);
+
+            UnityEngine.Object.Destroy(post.gameObject);
+            StandIn.Step(3);
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<Rope>());
+        }
+    }
+
+    [Fact]
+    public void W5_PlayerTakesUpTheRootOfARope()
+    {
+        FirstPersonCharacter player = Play();
+        Transform post = Ahead(player, "Post", 2).transform;
+        Rope rope = new GameObject("Rope", typeof(SphereCollider)).AddComponent<Rope>();
+        rope.Init(post, Ahead(player, "End", 8).transform, null, null);
+        StandIn.Step();
+
+        Press("Use");
+        Assert.Equal(player.GetComponent<Rigidbody>(), rope.rootRBody);
+        Assert.True(Vector3.Distance(player.transform.position, rope.transform.position) < 0.01f, rope.transform.position.ToString());
     }
 
     [Fact]
@@ -412,6 +478,12 @@ public class WeaponTests : SceneTest
         Assert.True(mapCamera.enabled);
         Assert.Equal(50f, mapCamera.orthographicSize);
         Assert.True(Vector3.Distance(player.GetUseHand().position + Vector3.up * 1000, mapCamera.transform.position) < 0.1f);
+        // Turned aside, the map still has the held GPS's forward at the top.
+        Input.SetAxis("Mouse X", 5);
+        StandIn.Step(10);
+        Input.SetAxis("Mouse X", 0);
+        StandIn.Run(0.25f);
+        Assert.True(Vector3.Dot(mapCamera.transform.up, player.transform.forward) > 0.9f, mapCamera.transform.up + " " + player.transform.forward);
         foreach (float stage in new[] { 100f, 200f, 50f, 100f })
         {
             StandIn.Run(0.25f);
