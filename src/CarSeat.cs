@@ -62,8 +62,6 @@ public class CarSeat : MonoBehaviour, IUsable
         // Only yaw is kept, so the user ends upright.
         Quaternion targetRot = Quaternion.Euler(0, ExitPoint.eulerAngles.y, 0);
 
-        // If the car is entered again, this loop stops and the user is cleared below while the new
-        // coroutine still runs.
         while (!inUse && Vector3.Distance(User.GetTransform().position, ExitPoint.position) > .1f)
         {
             User.GetTransform().position = Vector3.Lerp(User.GetTransform().position, ExitPoint.position, LerpSpeed * Time.deltaTime);
@@ -99,6 +97,8 @@ public class CarSeat : MonoBehaviour, IUsable
         }
 
 
+        // Entering again replaces the glide to the exit point.
+        StopAllCoroutines();
         StartCoroutine(GetInSeat());
     }
 

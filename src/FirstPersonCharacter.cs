@@ -183,9 +183,9 @@ public class FirstPersonCharacter : Character
 
         CamNeutralRotation = ref_camera.transform.localRotation;
 
-        // Arrays shorter than 7 are replaced with a fresh array of 9 entries, all false by
+        // Arrays shorter than 8 are replaced with a fresh array of 9 entries, all false by
         // default, so indices 0 through 7 read in GetInput always exist.
-        if (ControlDisables == null || ControlDisables.Length < 7)
+        if (ControlDisables == null || ControlDisables.Length < 8)
         {
             ControlDisables = new bool[9];
             for (int i = 0; i <= 5; i++)
@@ -319,8 +319,8 @@ public class FirstPersonCharacter : Character
                 if (Input.GetButtonDown("Use"))
                 {
                     // Grab only starts when nothing is targeted or the target lies within 10
-                    // degrees of the camera-to-object direction.
-                    if (targetedUseObject == null || Vector3.Angle((ref_camera.transform.position - targetedUseObject.GetTransform().position), ref_camera.transform.forward) < 10)
+                    // degrees of the view direction.
+                    if (targetedUseObject == null || Vector3.Angle((targetedUseObject.GetTransform().position - ref_camera.transform.position), ref_camera.transform.forward) < 10)
                     {
                         r_PhysicsPull.Grab();
                     }
@@ -589,16 +589,17 @@ public class FirstPersonCharacter : Character
 
 
             // On a moving parent, input vectors are taken into the parent's space so movement
-            // stays relative to the platform.
+            // stays relative to the platform; the stored vectors stay as they are.
+            Vector3 MoveInput = v_MoveInput, InputVelocity = v_InputVelocity;
             if (transform.parent)
             {
-                v_MoveInput = transform.parent.TransformDirection(v_MoveInput);
-                v_InputVelocity = transform.parent.TransformDirection(v_InputVelocity);
+                MoveInput = transform.parent.TransformDirection(v_MoveInput);
+                InputVelocity = transform.parent.TransformDirection(v_InputVelocity);
             }
 
             // Speed is capped at fMaxSpeed times the modifier, then scaled by fSpeed plus the
             // sprint bonus; with SprintRamp 1 and SprintRampIncrease 0.1 that is 1.1 times fSpeed.
-            rbody.AddForce(RedirectMoveVector(Vector3.ClampMagnitude(transform.localRotation * v_MoveInput + v_InputVelocity, fMaxSpeed * MoveModifier) * (fSpeed + (fSpeed * SprintRamp * SprintRampIncrease)) * ((MoveModifier))) * Time.fixedDeltaTime);
+            rbody.AddForce(RedirectMoveVector(Vector3.ClampMagnitude(transform.localRotation * MoveInput + InputVelocity, fMaxSpeed * MoveModifier) * (fSpeed + (fSpeed * SprintRamp * SprintRampIncrease)) * ((MoveModifier))) * Time.fixedDeltaTime);
         }
 
         if (!grounded)
@@ -1441,7 +1442,7 @@ public class FirstPersonCharacter : Character
         }
 
         // The cast to Gun means a non-gun pickup gives null here.
-        if (!inventory.PutInInventory((Gun)obj))
+        if (!inventory.PutInInventory(obj as Gun))
         {
             return;
         }
@@ -1644,10 +1645,10 @@ public class FirstPersonCharacter : Character
         if (ref_Gun)
         {
             int useAmmo = ref_Gun.ReloadAmount;
-            // collect only extra ammo if at full mags
+            // collect only what fits in the magazine
             if (useAmmo + ref_Gun.bulletsInMagazine > ref_Gun.MagazineSize)
             {
-                useAmmo -= ref_Gun.bulletsInMagazine;
+                useAmmo = ref_Gun.MagazineSize - ref_Gun.bulletsInMagazine;
             }
 
             int ammoAmount = inventory.UseAmmo(useAmmo, ref_Gun.AmmoType);

@@ -1,5 +1,6 @@
 using System.IO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityStandardAssets.Vehicles.Car;
 using Xunit;
@@ -83,6 +84,10 @@ public class PlayerActionTests : SceneTest
     {
         FirstPersonCharacter player = Play();
         Rigidbody box = Ahead(player, "Box", 1.5f, Vector3.one * 0.3f).AddComponent<Rigidbody>();
+        // A lever beside it, targeted and within 10 degrees of the view, leaves the pull to the box.
+        Ahead(player, "Lever", 1.7f, Vector3.one * 0.1f).AddComponent<UsableObject>().transform.position += Vector3.right * 0.25f;
+        StandIn.Step();
+        Assert.True(Crosshair);
         Input.PressButton("Use");
         StandIn.Run(1);
         Assert.True(box.position.y > player.ref_camera.transform.position.y - 0.3f);
@@ -139,6 +144,18 @@ public class PlayerActionTests : SceneTest
         Assert.Equal(2, Inv(player).Guns.Count);
         Assert.Equal(12, Inv(player).GetAmmoCount("Rifle"));
         Assert.False(second.gameObject.activeSelf);
+
+        // A pickup that is not a gun stays where it lies, without an error.
+        GameObject item = Make("Item", Vector3.zero, typeof(Rigidbody), typeof(BoxCollider), typeof(AudioSource));
+        item.AddComponent<PickUpable>();
+        StandIn.Validate(item);
+        StringWriter errors = new StringWriter();
+        TextWriter stderr = System.Console.Error;
+        System.Console.SetError(errors);
+        UseAhead(player, item.transform);
+        System.Console.SetError(stderr);
+        Assert.DoesNotContain("Exception", errors.ToString());
+        Assert.Equal(2, Inv(player).Guns.Count);
     }
 
     [Fact]
@@ -204,7 +221,11 @@ public class PlayerActionTests : SceneTest
     [Fact]
     public void P13_FireSpendsRoundReloadRefillsThroughAnimationEvent()
     {
+        // The player's inspector array of 7 entries (Drop and Throw share index 6).
+        SceneManager.AddScene("Main", () => { MainScene.Build(); Object.FindObjectOfType<FirstPersonCharacter>().ControlDisables = new bool[7]; });
         FirstPersonCharacter player = Play();
+        // A partial reload of 5 rounds with room for 1 takes 1.
+        ((Gun)player.GetEquippedObject()).ReloadAmount = 5;
         Text ammo = GameManager.getInstance().rCanvasManager.transform.Find("AmmoDisplay").GetComponent<Text>();
         Assert.Equal("12/0", ammo.text);
         Press("Fire1");

@@ -257,10 +257,13 @@ public class PlayerMovementTests : SceneTest
         StandIn.Step();
         Assert.Equal(2f, p.transform.position.x, 1);
 
+        platform.transform.rotation = Quaternion.Euler(0, 30, 0); // turned, the player on it
+        Vector3 start = p.transform.position;
         Input.SetAxis("MoveVertical", -1);
         StandIn.Run(1.5f);
         Input.SetAxis("MoveVertical", 0);
         StandIn.Step();
         Assert.Null(p.transform.parent);
+        Assert.True(Vector3.Distance(start, p.transform.position) > 3.3f); // at walking speed
     }
 }
