@@ -135,7 +135,8 @@ public class DamageableJoint : MonoBehaviour ,IDamageable<int>
         //compute velocity spring-like based on position last frame
         velocity = (transform.position - lastPos);
         // The turn from last step's facing to now, each angle wrapped into -180..180.
-        angularVelocity = new Vector3(Mathf.DeltaAngle(0, (Quaternion.FromToRotation(lastRot, transform.forward)).eulerAngles.x), Mathf.DeltaAngle(0, (Quaternion.FromToRotation(lastRot, transform.forward)).eulerAngles.y), Mathf.DeltaAngle(0, (Quaternion.FromToRotation(lastRot, transform.forward)).eulerAngles.z));
+        Vector3 turn = Quaternion.FromToRotation(lastRot, transform.forward).eulerAngles;
+        angularVelocity = new Vector3(Mathf.DeltaAngle(0, turn.x), Mathf.DeltaAngle(0, turn.y), Mathf.DeltaAngle(0, turn.z));
 
         // velocity is a one-step displacement. Dividing by fixedDeltaTime gives a speed, scaled by
         // mass and 30. Example: 0.02 m in 0.02 s gives 1 m/s, so the force is 30 * mass.
