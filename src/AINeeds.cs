@@ -7,11 +7,11 @@ public class AINeeds : MonoBehaviour {
     bool bActive = true;
 
     [SerializeField]
-    float[] NeedValues = new float[6];
+    float[] NeedValues = new float[NeedsLength];
     [SerializeField]
-    float[] ValAccretion = new float[6];
+    float[] ValAccretion = new float[NeedsLength];
     [SerializeField]
-    float[] NeedThresholds = new float[6];
+    float[] NeedThresholds = new float[NeedsLength];
     [SerializeField]
     float UpdateInterval = 1f;
 
@@ -83,7 +83,7 @@ public class AINeeds : MonoBehaviour {
     /// 105.
     /// </summary>
     void IncreaseValues() {
-        for (int i = 0; i < 6; i++) {
+        for (int i = 0; i < NeedsLength; i++) {
             if (NeedValues[i] < 100) {
                 NeedValues[i] += ValAccretion[i] * UpdateInterval;
             }
@@ -98,7 +98,7 @@ public class AINeeds : MonoBehaviour {
         float highestValue = -1f;
         int highestNeedIndex = -1;
 
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < NeedsLength; i++)
         {
             if (NeedValues[i] > highestValue)
             {

@@ -6,5 +6,5 @@ public static class AIUtil
     /// <summary>
     /// Must stay equal to 1 &lt;&lt; AINodesLayerIdx, or node scans miss the node layer.
     /// </summary>
-    public static int AINodesLayerMask = 1 << 13;
+    public static int AINodesLayerMask = 1 << AINodesLayerIdx;
 }
