@@ -33,7 +33,7 @@ public class RandomSpawner : MonoBehaviour {
                     if (!UnityEngine.AI.NavMesh.SamplePosition(center+ randomDirection, out hit, radius, 1))
                         continue;
 
-          GameObject _object= Instantiate(SpawnableObjects[_randomSelection], hit.position, Quaternion.identity);
+          Instantiate(SpawnableObjects[_randomSelection], hit.position, Quaternion.identity);
 
            
         }

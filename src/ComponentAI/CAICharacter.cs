@@ -137,8 +137,7 @@ namespace ComponentAI
 
             if(rDeactivateOnDeath != null && rDeactivateOnDeath.Length > 0 && rDeactivateOnDeath[0] == null)
             {
-                SharpObject sharpObj = null;
-                sharpObj = GetComponentInChildren<SharpObject>();
+                SharpObject sharpObj = GetComponentInChildren<SharpObject>();
                 if (sharpObj)
                     rDeactivateOnDeath[0] = sharpObj.gameObject;
             }
