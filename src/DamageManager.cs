@@ -33,20 +33,20 @@ public class DamageManager : DestructibleObject
         if(allJoints != null && allJoints.Length != 0)
             return;
 
-        DamageableJoint[] j;
+        DamageableJoint[] joints;
         if(GetComponent<Character>() == null)
-            j = transform.parent.GetComponentsInChildren<DamageableJoint>();
+            joints = transform.parent.GetComponentsInChildren<DamageableJoint>();
         else
-            j = transform.GetComponentsInChildren<DamageableJoint>();
+            joints = transform.GetComponentsInChildren<DamageableJoint>();
         
         //debug for edit mode only
-        for (int i = 0; i < j.Length; i++)
+        for (int i = 0; i < joints.Length; i++)
         {
             // A joint with bJoint false is taken as the ragdoll root.
-            ConfigureRig(j[i],!j[i].bJoint);
+            ConfigureRig(joints[i],!joints[i].bJoint);
         }
 
-        allJoints = j;
+        allJoints = joints;
     }
 
     /// <summary>

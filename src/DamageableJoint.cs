@@ -176,29 +176,29 @@ public class DamageableJoint : MonoBehaviour ,IDamageable<int>
 
             
             // Zero bounciness and contact distance make each limit a hard stop at its angle.
-            SoftJointLimit j = default(SoftJointLimit);
-            j.limit = fLowTwistLimit;
-            j.bounciness = 0f;
-            j.contactDistance = 0f;
-            cJoint.lowTwistLimit = j;
+            SoftJointLimit lowTwistLimit = default(SoftJointLimit);
+            lowTwistLimit.limit = fLowTwistLimit;
+            lowTwistLimit.bounciness = 0f;
+            lowTwistLimit.contactDistance = 0f;
+            cJoint.lowTwistLimit = lowTwistLimit;
 
-            SoftJointLimit k = default(SoftJointLimit);
-            k.limit = fHighTwistLimit;
-            k.bounciness = 0f;
-            k.contactDistance = 0f;
-            cJoint.highTwistLimit = k;
+            SoftJointLimit highTwistLimit = default(SoftJointLimit);
+            highTwistLimit.limit = fHighTwistLimit;
+            highTwistLimit.bounciness = 0f;
+            highTwistLimit.contactDistance = 0f;
+            cJoint.highTwistLimit = highTwistLimit;
             
-            SoftJointLimit l = default(SoftJointLimit);
-            l.limit = fSwing1Limit;
-            l.bounciness = 0f;
-            l.contactDistance = 0f;
-            cJoint.swing1Limit = l;
+            SoftJointLimit swing1Limit = default(SoftJointLimit);
+            swing1Limit.limit = fSwing1Limit;
+            swing1Limit.bounciness = 0f;
+            swing1Limit.contactDistance = 0f;
+            cJoint.swing1Limit = swing1Limit;
 
-            SoftJointLimit g = default(SoftJointLimit);
-            g.limit = fSwing2Limit;
-            g.bounciness = 0f;
-            g.contactDistance = 0f;
-            cJoint.swing2Limit = g;
+            SoftJointLimit swing2Limit = default(SoftJointLimit);
+            swing2Limit.limit = fSwing2Limit;
+            swing2Limit.bounciness = 0f;
+            swing2Limit.contactDistance = 0f;
+            cJoint.swing2Limit = swing2Limit;
 
             
             // With preprocessing off, joint chains tend to stay steadier when their limits can't

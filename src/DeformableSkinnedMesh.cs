@@ -87,9 +87,9 @@ public class DeformableSkinnedMesh : DamageManager {
             Vector3[] nverts = m.vertices;
 
             float distance = 0;
-            float dam = 0;
+            float dentRadius = 0;
             // The dent radius grows with the multiplier: 2 times 0.02 gives a radius of 0.04.
-            dam = DeformMultipler * fDeformRadius;
+            dentRadius = DeformMultipler * fDeformRadius;
             int index = 0;
             float close = 99;
             for (int i = 0; i < nverts.Length; i++)
@@ -101,7 +101,7 @@ public class DeformableSkinnedMesh : DamageManager {
                     close = distance;
                     index = i;
                 }
-                if (distance < dam)
+                if (distance < dentRadius)
                 {
                     // Each hit moves a vertex a quarter of the way per unit multiplier toward its
                     // pushed position (pushedVerts is filled at Start).
