@@ -389,10 +389,10 @@ public class FirstPersonCharacter : Character
                     {
                         // Alpha0 maps to index -1, which SelectGun(int) rejects; Alpha1 selects
                         // index 0 and so on.
-                        for (int grunt = 0; grunt < 10; grunt++)
+                        for (int i = 0; i < 10; i++)
                         {
-                            if (Input.GetKeyDown(KeyCode.Alpha0 + grunt))
-                                SelectGun(grunt - 1);
+                            if (Input.GetKeyDown(KeyCode.Alpha0 + i))
+                                SelectGun(i - 1);
                         }
                     }
                 }
@@ -754,16 +754,15 @@ public class FirstPersonCharacter : Character
                 }
                 v_InputVelocity *= 0;
 
-                float LastSlopeVal = 1;
+                float JumpForceScale = 1;
                 if (bSlippery)
                 {
                     // On slippery ground the jump force is multiplied by zero, so no jump impulse
                     // is applied.
-                    LastSlopeVal = 0;
-                    LastSlopeVal = 0;
+                    JumpForceScale = 0;
                     JumpAngle = v_GroundNormal.normalized;
                 }
-                rbody.AddForce(JumpAngle * fJumpForce * LastSlopeVal);
+                rbody.AddForce(JumpAngle * fJumpForce * JumpForceScale);
                 // Only jumps in the air use up an air jump; landing refills them (SetGrounded).
                 if (!grounded)
                     iAirJumps--;
@@ -994,8 +993,8 @@ public class FirstPersonCharacter : Character
 
         // Here the score is a view angle in degrees, starting at 90; only hits within 30 degrees
         // can be chosen.
-        float closestDist = 90f;
-        float dist = 0f;
+        float closestAngle = 90f;
+        float angle = 0f;
         bool showHint = false;
         foreach (RaycastHit hitInfo in hits)
         {
@@ -1003,9 +1002,9 @@ public class FirstPersonCharacter : Character
             if (hitUsable != null && hitUsable != controlledObject && (hitUsable != ref_Gun))
             {
                 // Angle between the view direction and the hit
-                dist = Vector3.Angle(targetRay.direction, hitInfo.point - targetRay.origin);
+                angle = Vector3.Angle(targetRay.direction, hitInfo.point - targetRay.origin);
 
-                if (dist > 30f)
+                if (angle > 30f)
                 {
                     continue;
                 }
@@ -1020,9 +1019,9 @@ public class FirstPersonCharacter : Character
                 if (!CheckBlocked(hitInfo.point))
                 {
                     showHint = true;
-                    if (dist < closestDist)
+                    if (angle < closestAngle)
                     {
-                        closestDist = dist;
+                        closestAngle = angle;
                         targetedUseObject = hitUsable;
                         // Stores the hit point pulled 0.1 back toward the viewer, in the target's
                         // local space.
