@@ -30,7 +30,7 @@ public class LedgeScanner : MonoBehaviour
         // When grounded the scan starts from a separate point rather than this object.
         if (grounded) { objectRay.origin = GroundedLedgeScanPoint.position; }
 
-        if (Physics.Raycast(objectRay, out RaycastHit hit, maxDistance, (int)GameManager.getInstance().EnvironmentOnlyLayerMask))
+        if (Physics.Raycast(objectRay, out RaycastHit hit, maxDistance, GameManager.getInstance().EnvironmentOnlyLayerMask))
         {
             Debug.DrawLine(objectRay.origin, hit.point, Color.blue, 0.5f);
             // Accepts surfaces within MaxAngle of horizontal and not tagged Slippery.
