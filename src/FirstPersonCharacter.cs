@@ -295,7 +295,7 @@ public class FirstPersonCharacter : Character
                 {
                     // forward.y is a component of a unit vector and lies in -1..1, so this
                     // comparison against -20 is never true as written.
-                    v_MoveInput.y *= -1f; ;
+                    v_MoveInput.y *= -1f;
                 }
 
                 // Fix diagonal climbs
@@ -463,7 +463,7 @@ public class FirstPersonCharacter : Character
                             // already happened once with an empty magazine.
                             if (ref_Gun.EmptyFiredOnce && ref_Gun.bulletsInMagazine <= 0)
                                 StartReload();
-                            ref_Gun.FireButtonDown(); ;
+                            ref_Gun.FireButtonDown();
                         }
                     }
 
@@ -669,7 +669,7 @@ public class FirstPersonCharacter : Character
 
                 v_GroundNormal = SphereCastHit.normal;
 
-                float TargetHeight = SphereCastHit.point.y; ;
+                float TargetHeight = SphereCastHit.point.y;
 
                 float Leeway = TargetHeight - transform.position.y;
                 if (Leeway > 0) // if need to go up
