@@ -30,7 +30,7 @@ public class Explosion : MonoBehaviour
             {
                 // Each projectile is spread by up to one unit along the right and up axes around
                 // forward.
-                Projectile _temp = Instantiate(pr_Projectile, transform.position, Quaternion.LookRotation(transform.forward+ transform.right *2*(UnityEngine.Random.value- 0.5f)+transform.up * 2*(UnityEngine.Random.value - 0.5f)));
+                Instantiate(pr_Projectile, transform.position, Quaternion.LookRotation(transform.forward+ transform.right *2*(UnityEngine.Random.value- 0.5f)+transform.up * 2*(UnityEngine.Random.value - 0.5f)));
             }
         }
 

@@ -49,7 +49,6 @@ public class UsableRope : Gun
         if (Physics.Raycast(Camera.main.transform.position, Camera.main.transform.forward, out hit, 4f, attachableMask))
         {
             Collider hitCol = hit.collider;
-            _ = hit.collider.attachedRigidbody;
             if (hitCol)
             {
                 // Only capsules get a knot and a rope; any other collider shape is ignored.
