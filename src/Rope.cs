@@ -143,7 +143,7 @@ public class Rope : MonoBehaviour, IUsable
                 // Adding the unit tangent to the unit net force gives a magnitude above 1 only
                 // when their angle is under 120 degrees, so pushes pointing back toward the other
                 // end are skipped.
-                var force = rootForce - attachForce; Vector3 v = GetTangent() + force.normalized; if (v.magnitude > 1)
+                if ((GetTangent() + (rootForce - attachForce).normalized).magnitude > 1)
                 {
                     rootRBody.AddForceAtPosition((rootForce - attachForce) * rootRBody.mass, getRootPos());
                 }
@@ -151,7 +151,7 @@ public class Rope : MonoBehaviour, IUsable
 
             if (attachRBody)
             {
-                var force = rootForce - attachForce; Vector3 v = GetTangent() + force.normalized; if (v.magnitude > 1)
+                if ((GetTangent() + (rootForce - attachForce).normalized).magnitude > 1)
                 {
                     attachRBody.AddForceAtPosition((attachForce - rootForce) * attachRBody.mass, getAttachPos());
                 }
