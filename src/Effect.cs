@@ -24,7 +24,7 @@ public class Effect : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        if (bRotate) { transform.Rotate(Vector3.forward, (float)UnityEngine.Random.Range(0, 360)); }
+        if (bRotate) { transform.Rotate(Vector3.forward, UnityEngine.Random.Range(0, 360)); }
 
 
         // Spawned effects are removed when their surface normal is further than maxAngle from
