@@ -78,11 +78,11 @@ public class SmartRigidbody : MonoBehaviour, IDamageable<int>  {
             return;
         }
         int index = UnityEngine.Random.Range(0, pr_ImpactSounds.Length);
-        SmartAudio obj = pr_ImpactSounds[index];
+        SmartAudio impactSound = pr_ImpactSounds[index];
 
-        if (obj)
+        if (impactSound)
         {
-            obj.Spawn(pos, transform).setVolume(Strength / 5f);
+            impactSound.Spawn(pos, transform).setVolume(Strength / 5f);
         }
     }
 
