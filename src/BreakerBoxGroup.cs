@@ -52,9 +52,9 @@ public class BreakerBoxGroup : SaveableObject { //ParentGroup
                     break;
 
                 // get Row and set each light to green
-                foreach (BreakerBox group in Group)
+                foreach (BreakerBox box in Group)
                 {
-                    group.ProgressLights[i].material = group.GreenLightMaterial;
+                    box.ProgressLights[i].material = box.GreenLightMaterial;
                 } 
             }
             // Breankerbox is not ready
