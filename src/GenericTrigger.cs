@@ -69,15 +69,15 @@ public class GenericTrigger : SaveableObject
     public override string Serialize() {
         GenericTrigger.State data = default(GenericTrigger.State);
         data.RepeatLimit = RepeatLimit;
-        Collider boxTrigger = GetComponent<Collider>();
+        Collider triggerCollider = GetComponent<Collider>();
 
-        if(boxTrigger is BoxCollider){
-            data.center = ((BoxCollider)boxTrigger).center;
-            data.size = ((BoxCollider)boxTrigger).size;
+        if(triggerCollider is BoxCollider){
+            data.center = ((BoxCollider)triggerCollider).center;
+            data.size = ((BoxCollider)triggerCollider).size;
         }
 
-        if (boxTrigger is SphereCollider) {
-            data.radius = ((SphereCollider)boxTrigger).radius;
+        if (triggerCollider is SphereCollider) {
+            data.radius = ((SphereCollider)triggerCollider).radius;
 
         }
         SaveObjData returnState = SerializeTransformAndRigidbody(this.PrefabIdx);
@@ -92,18 +92,18 @@ public class GenericTrigger : SaveableObject
         GenericTrigger.State loadData = JsonUtility.FromJson<GenericTrigger.State>(saveData.CustomData);
         RepeatLimit = loadData.RepeatLimit;
 
-        Collider boxTrigger = GetComponent<Collider>();
+        Collider triggerCollider = GetComponent<Collider>();
 
         // Only the fields for the actual collider type are applied; the others stay at their
         // defaults.
-        if (boxTrigger is BoxCollider) {
-            ((BoxCollider)boxTrigger).center = loadData.center;
-            ((BoxCollider)boxTrigger).size = loadData.size;
+        if (triggerCollider is BoxCollider) {
+            ((BoxCollider)triggerCollider).center = loadData.center;
+            ((BoxCollider)triggerCollider).size = loadData.size;
         }
 
-        if (boxTrigger is SphereCollider)
+        if (triggerCollider is SphereCollider)
         {
-            ((SphereCollider)boxTrigger).radius = loadData.radius;
+            ((SphereCollider)triggerCollider).radius = loadData.radius;
 
         }
 
