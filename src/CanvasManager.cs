@@ -63,13 +63,13 @@ public class CanvasManager : MonoBehaviour
 
 
 
-    public void UpdateHealth(int _newHealth, int _axHealth)
+    public void UpdateHealth(int _newHealth, int _maxHealth)
     {
         if (Healthbar != null)
         {
             // Shown as a fraction, e.g. 30 of 120 health gives 0.25; a zero maximum yields a
             // non-finite value.
-            Healthbar.value = (float)_newHealth / _axHealth;
+            Healthbar.value = (float)_newHealth / _maxHealth;
             // Hides the fill at negative health, since a slider clamps to its minimum and would
             // still draw a sliver.
             Healthbar.fillRect.gameObject.SetActive(_newHealth >= 0);

@@ -11,10 +11,10 @@ public struct SaveFile
     public float sTime;
     public string VersionCode;
 
-    public SaveFile(string _scene, System.Collections.Generic.List<string> val, float _sTime, string _version)
+    public SaveFile(string _scene, System.Collections.Generic.List<string> _allSavedObjects, float _sTime, string _version)
     {
         Scene = _scene;
-        AllSavedObjects = val;
+        AllSavedObjects = _allSavedObjects;
         sTime = _sTime;
         VersionCode = _version;
     }
