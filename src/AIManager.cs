@@ -69,7 +69,7 @@ public class AIManager : MonoBehaviour {
 
     public List<AINode> FindNodesInRange(Vector3 _pos, float _range){
         // Only colliders on the AI node layers from GameManager are searched.
-        Collider[] ref_AINodes = Physics.OverlapSphere(_pos, _range, (int)(GameManager.getInstance().AINodesMask));
+        Collider[] ref_AINodes = Physics.OverlapSphere(_pos, _range, GameManager.getInstance().AINodesMask);
         List<AINode> ref_neighborNodes = new List<AINode>();
         for (int i = 0; i < ref_AINodes.Length; i++)
         {

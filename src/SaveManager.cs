@@ -222,7 +222,7 @@ public class SaveManager : MonoBehaviour
             for (int i = 0; i < saveFile.AllSavedObjects.Count; i++)
             {
                 Debug.Log(saveFile.AllSavedObjects[i]);
-                SaveableObject savedObj = SpawnSavedObject(saveFile.AllSavedObjects[i]);
+                SpawnSavedObject(saveFile.AllSavedObjects[i]);
                 Created++;
             }
             print("Destroyed " + Destroyed + " Created objects: " + Created);
