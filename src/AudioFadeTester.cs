@@ -27,7 +27,7 @@ public class AudioFadeTester : MonoBehaviour
         Event e = Event.current;
         if (e.isKey && Input.anyKeyDown)
         {
-            int keyNum = (int)e.keyCode - 48;
+            int keyNum = (int)e.keyCode - (int)KeyCode.Alpha0;
             SelectClip(keyNum - 1);
         }
     }
@@ -36,12 +36,12 @@ public class AudioFadeTester : MonoBehaviour
 
     #region Functions
 
-    private void SelectClip(int num)
+    private void SelectClip(int clipIndex)
     {
         // Keys outside the clip range, and non-digit keys giving negative indices, are ignored.
-        if (num >= 0 && num < clips.Length)
+        if (clipIndex >= 0 && clipIndex < clips.Length)
         {
-            fader.PlayClip(clips[num], true);
+            fader.PlayClip(clips[clipIndex], true);
         }
     }
 

@@ -101,7 +101,7 @@ public class LegIK : MonoBehaviour
         UnityEngine.AI.NavMeshHit hit;
 
 
-        if (UnityEngine.AI.NavMesh.SamplePosition(Tip.position, out hit, 4, -1))
+        if (UnityEngine.AI.NavMesh.SamplePosition(Tip.position, out hit, 4, UnityEngine.AI.NavMesh.AllAreas))
         {
             // Reports ground only when the sampled point is more than 0.1 ahead in world z of the
             // tip.
