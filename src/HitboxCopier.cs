@@ -83,15 +83,15 @@ public class HitboxCopier : MonoBehaviour
     public void CopyHitbox()
     {
         // Only source objects carrying a Collider are matched, by name, against the target rig.
-        Collider[] ToColliders = Source.GetComponentsInChildren<Collider>();
+        Collider[] FromColliders = Source.GetComponentsInChildren<Collider>();
 
         List<DamageableJoint> ToJoints = new List<DamageableJoint>();
         List<DamageableJoint> FromJoints = new List<DamageableJoint>();
 
-        for (int i = 0; i < ToColliders.Length; i++)
+        for (int i = 0; i < FromColliders.Length; i++)
         {
-            Transform ToT = ToColliders[i].transform;
-            string name = ToT.gameObject.name;
+            Transform FromT = FromColliders[i].transform;
+            string name = FromT.gameObject.name;
 
             // First match in depth-first order wins, so duplicate names in the target map to the
             // first one found.
@@ -106,20 +106,20 @@ public class HitboxCopier : MonoBehaviour
             // An existing collider on the target is kept and not resized.
             if (To.GetComponent<Collider>() == null)
             {
-                if (ToColliders[i] is BoxCollider)
+                if (FromColliders[i] is BoxCollider)
                 {
                     BoxCollider TooBC = To.gameObject.AddComponent<BoxCollider>();
 
-                    BoxCollider BC = ((BoxCollider)ToColliders[i]);
+                    BoxCollider BC = ((BoxCollider)FromColliders[i]);
 
                     TooBC.size = Vector3.Scale(BC.size, Scale);
                     TooBC.center = Vector3.Scale(BC.center, Scale);
                 }
-                if (ToColliders[i] is CapsuleCollider)
+                if (FromColliders[i] is CapsuleCollider)
                 {
                     CapsuleCollider TooBC = To.gameObject.AddComponent<CapsuleCollider>();
 
-                    CapsuleCollider BC = ((CapsuleCollider)ToColliders[i]);
+                    CapsuleCollider BC = ((CapsuleCollider)FromColliders[i]);
 
                     // Capsule and sphere sizes use only Scale.x, so scaling that is not uniform
                     // affects only their centers.
@@ -129,30 +129,30 @@ public class HitboxCopier : MonoBehaviour
                     TooBC.direction = BC.direction;
 
                 }
-                if (ToColliders[i] is SphereCollider)
+                if (FromColliders[i] is SphereCollider)
                 {
                     SphereCollider TooBC = To.gameObject.AddComponent<SphereCollider>();
 
-                    SphereCollider BC = ((SphereCollider)ToColliders[i]);
+                    SphereCollider BC = ((SphereCollider)FromColliders[i]);
 
                     TooBC.radius = BC.radius * Scale.x;
                     TooBC.center = Vector3.Scale(BC.center, Scale);
                 }
             }
-            if (ToT.gameObject.GetComponent<Rigidbody>() && To.gameObject.GetComponent<Rigidbody>() == null)
+            if (FromT.gameObject.GetComponent<Rigidbody>() && To.gameObject.GetComponent<Rigidbody>() == null)
             {
                 Rigidbody rigidbody = To.gameObject.AddComponent<Rigidbody>();
 
-                Rigidbody rb = ToT.gameObject.GetComponent<Rigidbody>();
+                Rigidbody rb = FromT.gameObject.GetComponent<Rigidbody>();
 
                 // Only mass is copied; other Rigidbody settings keep their defaults.
                 rigidbody.mass = rb.mass;
             }
-            if (ToT.gameObject.GetComponent<DamageableJoint>() && To.gameObject.GetComponent<DamageableJoint>() == null)
+            if (FromT.gameObject.GetComponent<DamageableJoint>() && To.gameObject.GetComponent<DamageableJoint>() == null)
             {
                 DamageableJoint newDj = To.gameObject.AddComponent<DamageableJoint>();
 
-                DamageableJoint dj = ToT.gameObject.GetComponent<DamageableJoint>();
+                DamageableJoint dj = FromT.gameObject.GetComponent<DamageableJoint>();
 
                 // Both lists grow together, so index i pairs a new joint with its source.
                 ToJoints.Add(newDj);
@@ -218,11 +218,11 @@ public class HitboxCopier : MonoBehaviour
                 return t;
             }
 
-            Transform logic = SearchForGO(t, name);
+            Transform found = SearchForGO(t, name);
 
-            if (logic)
+            if (found)
             {
-                return logic;
+                return found;
             }
         }
 

@@ -18,10 +18,10 @@ public class HoverTest : MonoBehaviour
         {
             Debug.DrawRay(raycastHit.point+Vector3.up*height, Vector3.right*5);
             // Ground at y 0, height 1, body at y 0.6 gives 0.4.
-            float actual_height = raycastHit.point.y + height - transform.position.y;
+            float heightGap = raycastHit.point.y + height - transform.position.y;
             // Steers vertical velocity toward the remaining height gap; subtracting gravity times
             // the step cancels this step's gravity pull.
-            rbody.AddForce(Vector3.up * (actual_height - rbody.velocity.y) - Physics.gravity * Time.fixedDeltaTime, ForceMode.VelocityChange);
+            rbody.AddForce(Vector3.up * (heightGap - rbody.velocity.y) - Physics.gravity * Time.fixedDeltaTime, ForceMode.VelocityChange);
         }
     }
 }

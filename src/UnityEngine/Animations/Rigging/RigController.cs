@@ -80,8 +80,8 @@ namespace UnityEngine.Animations.Rigging
 			{
 				return false;
 			}
-			Ray objectHeight = new Ray(Feet[idx].position, Vector3.down);
-			if (Physics.SphereCast(objectHeight.origin, footRadius, objectHeight.direction, out RaycastHit hit, 2f))
+			Ray footRay = new Ray(Feet[idx].position, Vector3.down);
+			if (Physics.SphereCast(footRay.origin, footRadius, footRay.direction, out RaycastHit hit, 2f))
 			{
 				return true;
 			}
