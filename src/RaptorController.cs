@@ -36,10 +36,8 @@ public class RaptorController : MonoBehaviour
         // The Lerp factor is SmoothStrength times deltaTime, e.g. 1 * 0.016 moves about 1.6% of
         // the way each frame.
         SmoothedVel = Vector3.Lerp(SmoothedVel, VelDisplay, SmoothStrength * Time.deltaTime);
-        float x = SmoothedVel.z;
-        float y = SmoothedVel.x;
-        rAnimator.SetFloat("Vel", x);
-        rAnimator.SetFloat("TurnAngle", y);
+        rAnimator.SetFloat("Vel", SmoothedVel.z);
+        rAnimator.SetFloat("TurnAngle", SmoothedVel.x);
         Debug.DrawLine(transform.position, agent.steeringTarget);
         Debug.DrawLine(transform.position, agent.destination, Color.red);
     }

@@ -73,11 +73,10 @@ public class RootMotionTester : MonoBehaviour
             }
             VelDisplay = transform.InverseTransformDirection(agent.desiredVelocity).normalized;
             SmoothedVel += (VelDisplay - SmoothedVel) * SmoothStrength * Time.deltaTime;
-            float x = SmoothedVel.z;
             // Turn angle is given in units of 45 degrees, e.g. a 90 degree turn gives 2.
-            float y = Vector3.SignedAngle(transform.forward, agent.desiredVelocity, Vector3.up) / 45;
-            rAnimator.SetFloat("Speed", x);
-            rAnimator.SetFloat("TurnAngle", y + TurnAngleOffset);
+            float turnAngle = Vector3.SignedAngle(transform.forward, agent.desiredVelocity, Vector3.up) / 45;
+            rAnimator.SetFloat("Speed", SmoothedVel.z);
+            rAnimator.SetFloat("TurnAngle", turnAngle + TurnAngleOffset);
             Debug.DrawLine(transform.position, agent.steeringTarget);
             Debug.DrawLine(transform.position, agent.destination, Color.red);
 
