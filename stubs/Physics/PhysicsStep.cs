@@ -141,11 +141,11 @@ namespace UnityEngine
                 float approach = Vector3.Dot(curA - curB, normal);
                 if (approach < 0f)
                 {
-                    float j2 = dynA && dynB ? -approach * ra.mass * rb.mass / (ra.mass + rb.mass)
+                    float impulseSize = dynA && dynB ? -approach * ra.mass * rb.mass / (ra.mass + rb.mass)
                         : -approach * (dynA ? ra.mass : rb.mass);
-                    if (dynA) ra.velocity += normal * (j2 / ra.mass);
-                    if (dynB) rb.velocity -= normal * (j2 / rb.mass);
-                    impulse = normal * j2;
+                    if (dynA) ra.velocity += normal * (impulseSize / ra.mass);
+                    if (dynB) rb.velocity -= normal * (impulseSize / rb.mass);
+                    impulse = normal * impulseSize;
                 }
 
                 for (int k = 0; k < colliders.Count; k++)
