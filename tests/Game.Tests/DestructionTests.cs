@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs D1–D9: damage, destruction and effects.</summary>
+/// <summary>Damage, destruction and effects.</summary>
 public class DestructionTests : SceneTest
 {
     static GameObject Box(string name, Vector3 position, Vector3 size)

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using UnityEngine.XR;
 using Xunit;
 
-/// <summary>Jobs U1–U13: game flow, menus, HUD and settings.</summary>
+/// <summary>Game flow, menus, HUD and settings.</summary>
 public class GameFlowTests : SceneTest
 {
     static GameManager Gm => GameManager.getInstance();

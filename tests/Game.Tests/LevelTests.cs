@@ -4,7 +4,7 @@ using UnityEngine.AI;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Jobs L1–L16: level objects and triggers.</summary>
+/// <summary>Level objects and triggers.</summary>
 public class LevelTests : SceneTest
 {
     // A trigger box of the given component, as a level designer places one.

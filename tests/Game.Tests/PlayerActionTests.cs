@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using UnityStandardAssets.Vehicles.Car;
 using Xunit;
 
-/// <summary>Jobs P7–P13, P16, P18: the player's use, pull, shield, guns, car seat and footsteps.</summary>
+/// <summary>The player's use, pull, shield, guns, car seat and footsteps.</summary>
 public class PlayerActionTests : SceneTest
 {
     static Inventory Inv(FirstPersonCharacter player) => player.GetComponent<Inventory>();

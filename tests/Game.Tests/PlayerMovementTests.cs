@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs P1–P6, P14, P15, P17: the player's movement, health, grabs and platforms.</summary>
+/// <summary>The player's movement, health, grabs and platforms.</summary>
 public class PlayerMovementTests : SceneTest
 {
     /// <summary>Jump held for 0.1 s, as a key press lasts.</summary>

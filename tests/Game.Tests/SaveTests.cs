@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Jobs S1–S5: saving and loading.</summary>
+/// <summary>Saving and loading.</summary>
 public class SaveTests : SceneTest
 {
     static string SavePath(string name)

@@ -31,7 +31,7 @@ public class ToolTests : SceneTest
         return log.ToString();
     }
 
-    // ---------- T1 test rigs ----------
+    // ---------- test rigs ----------
 
     [Fact]
     public void T1_AngularVelocityTestSpinsBrakesAfterASecondAndKeysAddTorque()
@@ -219,7 +219,7 @@ public class ToolTests : SceneTest
         Assert.Equal(Vector3.zero, agent.transform.position);
     }
 
-    // ---------- T2 IK ----------
+    // ---------- IK ----------
 
     [Fact]
     public void T2_IKParentBuildsTheChainAndSegmentsFaceAwayFromIt()
@@ -324,7 +324,7 @@ public class ToolTests : SceneTest
         Near(footBone.position, footTarget.position);
     }
 
-    // ---------- T3 editor tools ----------
+    // ---------- editor tools ----------
 
     [Fact]
     public void T3_HitboxCopierCopiesWeighsAndClearsHitboxes()
