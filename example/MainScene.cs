@@ -55,10 +55,10 @@ public static class MainScene
         StandIn.Set(gm, "StartEquips", new PickUpable[] { Object.Instantiate(pr_Gun, new Vector3(3, 0.2f, 0), Quaternion.identity).GetComponent<Gun>() });
         StandIn.Set(gm, "CurrentCheckpoint", checkpoint.transform);
         // The hit masks leave out the ignore-raycast and AI-node layers.
-        gm.ProjectileLayerMask = ~(1 << 2) & ~AIUtil.AINodesLayerMask;
-        gm.MeleeLayerMask = ~(1 << 2) & ~AIUtil.AINodesLayerMask;
+        gm.ProjectileLayerMask = Physics.DefaultRaycastLayers & ~AIUtil.AINodesLayerMask;
+        gm.MeleeLayerMask = Physics.DefaultRaycastLayers & ~AIUtil.AINodesLayerMask;
         gm.EnvironmentOnlyLayerMask = 1;
-        gm.UsableLayerMask = ~(1 << 2) & ~AIUtil.AINodesLayerMask;
+        gm.UsableLayerMask = Physics.DefaultRaycastLayers & ~AIUtil.AINodesLayerMask;
         gm.SightMask = 1 | AIUtil.AINodesLayerMask;
         gm.AINodesMask = AIUtil.AINodesLayerMask;
         gm.TerrainTextureMaterials = new MatAudioPicker.MATERIAL[] { MatAudioPicker.MATERIAL.DEFAULT };
